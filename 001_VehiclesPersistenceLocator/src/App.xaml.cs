@@ -657,8 +657,9 @@ namespace VehiclesPersistenceLocator
                             {
                                 if (gvv.VehicleType == TypeOfVehicle.Car)
                                 {
-                                    // Placeholder paths are relative and resolve against the
-                                    // current directory.
+                                    // Placeholder paths are relative. The bound Image resolves
+                                    // them as pack URIs against its view's XAML in src, where
+                                    // the Images are embedded as resources.
                                     gvv.ImageSourcePath = @"Images\NotFound.jpg";
                                 }
                                 else if (gvv.VehicleType == TypeOfVehicle.Helicopter)
@@ -863,12 +864,23 @@ namespace VehiclesPersistenceLocator
             int selectedIndex = ((MainWindow)this.MainWindow).MainTabControl.SelectedIndex;
             string path;
 
-            // Only tab 0 stores renames. Any other tab returns without writing, so the new name
-            // lasts only until the next load.
+            // Tabs 0 to 3 are Franklin, Michael, Trevor and Others, each with its own file.
             switch (selectedIndex)
             {
                 case 0:
                     path = "FranklinsRenamings.xml";
+                    break;
+
+                case 1:
+                    path = "MichaelsRenamings.xml";
+                    break;
+
+                case 2:
+                    path = "TrevorsRenamings.xml";
+                    break;
+
+                case 3:
+                    path = "OthersRenamings.xml";
                     break;
 
                 default:
@@ -887,7 +899,7 @@ namespace VehiclesPersistenceLocator
             XmlNode lastChild = doc.LastChild;
             lastChild.InnerXml += node + Environment.NewLine;
 
-            doc.Save("FranklinsRenamings.xml");
+            doc.Save(path);
         }
 
         /// <summary>
@@ -1032,7 +1044,7 @@ namespace VehiclesPersistenceLocator
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
 
-            GtaVirtualVehicle gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, "franklin");
+            GtaVirtualVehicle gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
 
             switch (gvv.VehicleType)
             {

@@ -34,7 +34,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
             Tick += DuplicateRemover_Tick;
             // Only Created is watched, so the file must be new each time; overwriting an existing
             // vh.txt raises nothing.
-            FileSystemWatcher _lostVhWatcher = new FileSystemWatcher() { Path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Temp\Vlocforg", Filter = "vh.txt" };
+            FileSystemWatcher _lostVhWatcher = new FileSystemWatcher() { Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Temp", "Vlocforg"), Filter = "vh.txt" };
             _lostVhWatcher.Created += _lostVhWatcher_Created;
             _lostVhWatcher.EnableRaisingEvents = true;
 

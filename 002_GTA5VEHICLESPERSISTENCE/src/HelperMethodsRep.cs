@@ -1600,7 +1600,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
         }
 
         //GET GTA VIRTUAL VEHICLE FROM CURRENT SAVED VEHICLES
-        public static bool CheckForDuplicateInGameAvatar(GTA.Vehicle vh, GameAvatar avatar, out GtaVirtualVehicle p_gvv)
+        public static bool CheckForDuplicateInGameAvatar(this GTA.Vehicle vh, GameAvatar avatar, out GtaVirtualVehicle p_gvv)
         {
             // Returns the first saved record with the same plate and model, or null in p_gvv.
             var TempGVV = vh.ToGtaVirtualVehicleForCompare();
@@ -1623,7 +1623,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
         }
 
         //DRAWS NOTIFICATIONS FROM CUSTOM IMAGES
-        public static void DrawCustomNotification(string picName, string Title, string Message, int duration, int IconType, int BackgroundColor = 0, bool blink = false)
+        public static void DrawCustomNotification(string picName, string Title, string Message, int duration, int IconType = 7, int BackgroundColor = 0, bool blink = false)
         {
             // A background colour of 0 means the game's default colour is kept.
             if (BackgroundColor != 0)
@@ -1669,7 +1669,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
         }
 
         //GET OWNER GAME AVATAR FROM GIVEN VEHICLE
-        public static GameAvatar GetOwnerAvatar(GTA.Vehicle vh)
+        public static GameAvatar GetOwnerAvatar(this GTA.Vehicle vh)
         {
             // The avatars are checked in a fixed order, and the first one holding the vehicle
             // wins.

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using CNativeUI;
 using System.IO.Ports;
 using System.Media;
 using System.Dynamic;

@@ -146,6 +146,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
         private bool _no_pos_update_check = false;
         private bool _no_rt_owner_check = false;
         private bool _game_blips_reset = false;
+        private static bool? aq;
         public MainScript()
         {
             SCRIPT_HEART = new Dictionary<string, GameAvatar>();

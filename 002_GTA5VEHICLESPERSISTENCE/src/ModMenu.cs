@@ -466,7 +466,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
             // gives the numeric key code, and int.Parse tolerates the leading space. For example
             // "F5 = 116" gives 116. The index must be within KEYBOARDS_KEYS, which holds for an
             // index coming from the list item.
-            return int.Parse((string)KEYBOARDS_KEYS[valueIndex]
+            return int.Parse(((string)KEYBOARDS_KEYS[valueIndex])
                 .Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries)[1]);
         }
         /// <summary>
