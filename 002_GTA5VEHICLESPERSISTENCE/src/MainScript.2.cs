@@ -187,6 +187,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         {
                                             OPERATION_INFORMER.TypeOfOperation = OperationType.TrailerSaved;
                                             OPERATION_INFORMER.VehicleOwner = ACTIVE_AVATAR;
+                                            OPERATION_INFORMER.TrailerOwner = ACTIVE_AVATAR;
                                         }
                                         else if (NOTIFICATIONS_ENABLED_AT_STARTUP == 1)
                                         {
@@ -200,6 +201,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                                         Wait(50);
                                         //Mark I've Just Saved The Trailer When In Save Vehicle Save Trailer Mode
+                                        SAVED_VEHICLE_UNSAVE_TRAILER = false;
                                         SAVED_VEHICLE_SAVED_TRAILER = true;
                                         // This flag records that both truck and trailer are now
                                         // saved together.

@@ -141,10 +141,10 @@ namespace GTA
             return (int)h;
         }
 
-        /// <summary>Zones are cells of a coarse 1000 m grid of the map.</summary>
+        /// <summary>Zones are cells of a coarse 1000 m grid of the map, the origin in the middle of one.</summary>
         public static string GetZoneName(Vector2 position)
         {
-            return string.Format("Z{0}_{1}", (int)System.Math.Floor(position.X / 1000f), (int)System.Math.Floor(position.Y / 1000f));
+            return string.Format("Z{0}_{1}", (int)System.Math.Floor(position.X / 1000f + 0.5f), (int)System.Math.Floor(position.Y / 1000f + 0.5f));
         }
 
         public static Vehicle[] GetNearbyVehicles(Ped ped, float radius)

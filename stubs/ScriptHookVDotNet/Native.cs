@@ -129,7 +129,7 @@ namespace GTA.Native
                     Game.NotificationText = (v[4] + " " + v[5]).Trim();
                     return Game.NotificationCount + 1;
                 case Hash._DRAW_NOTIFICATION:
-                    Game.Show("notification", Game.NotificationText);
+                    Game.Show("notification", Game.NotificationText.Replace("~n~", " "));
                     return ++Game.NotificationCount;
                 case Hash._REMOVE_NOTIFICATION:
                 case Hash._SET_NOTIFICATION_BACKGROUND_COLOR:
