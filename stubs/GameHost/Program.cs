@@ -47,6 +47,7 @@ namespace GameHost
                 catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
                 {
                     Console.WriteLine("[host] can't do '{0}': {1}", line, e.Message);
+                    Script.Thrown(e);
                 }
             }
         }

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 
 namespace GTA
@@ -77,8 +79,19 @@ namespace GTA
             catch (Exception e)
             {
                 Console.WriteLine("[host] {0} failed: {1}: {2}", GetType().Name, e.GetType().Name, e.Message);
+                Thrown(e);
             }
             _current = outer;
+        }
+
+        /// <summary>
+        /// Raises the domain's FirstChanceException for an exception that reached the host, as .NET does when any
+        /// exception is thrown; Mono raises no such event.
+        /// </summary>
+        internal static void Thrown(Exception e)
+        {
+            var handlers = (Delegate)typeof(AppDomain).GetField("FirstChanceException", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(AppDomain.CurrentDomain);
+            handlers?.DynamicInvoke(AppDomain.CurrentDomain, new FirstChanceExceptionEventArgs(e));
         }
     }
 
