@@ -50,6 +50,8 @@ namespace GameHost
                     Script.Thrown(e);
                 }
             }
+            // The game ends: the file watchers' threads end with it.
+            Environment.Exit(0);
         }
 
         /// <summary>Carries out one command; returns how many frames then pass.</summary>
