@@ -823,7 +823,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     Wait(100);
                     HelperMethodsRep.ShowBlip(MainScript.ACTIVE_AVATAR);
                 }
-                MainScript.SCRIPT_SETTINGS.SetValue("GAMEPLAY", "ACTIVE_CHARACTER_VEHICLES_ONLY_DEFAULT_BLIP_COLOR", MainScript.ACTIVE_CHARACTER_VEHICLES_ONLY_ACTIVE_AND_LAST_USED_SAVED_VEHICLE_BLIP_COLOR);
+                MainScript.SCRIPT_SETTINGS.SetValue("GAMEPLAY", "ACTIVE_CHARACTER_VEHICLES_ONLY_ACTIVE_AND_LAST_USED_SAVED_VEHICLE_BLIP_COLOR", MainScript.ACTIVE_CHARACTER_VEHICLES_ONLY_ACTIVE_AND_LAST_USED_SAVED_VEHICLE_BLIP_COLOR);
                 MainScript.SCRIPT_SETTINGS.Save();
             }
 
@@ -903,7 +903,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         Wait(50);
                     }
                 }
-                MainScript.SCRIPT_SETTINGS.SetValue("GAMEPLAY", "MICHAEL_DEFAULT_BLIP_COLOR", MainScript.MICHAEL_DEFAULT_BLIP_COLOR);
+                MainScript.SCRIPT_SETTINGS.SetValue("GAMEPLAY", "MICHAEL_DEFAULT_BLIPCOLOR", MainScript.MICHAEL_DEFAULT_BLIP_COLOR);
                 MainScript.SCRIPT_SETTINGS.Save();
             }
 
