@@ -121,7 +121,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     else if (VH.CheckForDuplicateInGameAvatar(MainScript.SCRIPT_HEART["OTHERS"], out _matching_gvv))
                     {
                         if (_matching_gvv != null)
-                            if (!MainScript.SWITCH_BOX.Values.Where(kvp => kvp.Key != null && kvp.Value.ID == _matching_gvv.ID).Select(kvp => kvp.Key).Any())
+                            if (!MainScript.SWITCH_BOX.Values.Where(kvp => kvp.Key != null && kvp.Key.ID == _matching_gvv.ID).Select(kvp => kvp.Key).Any())
                             {
                                 VH.IsPersistent = false;
                                 VH.Delete();
