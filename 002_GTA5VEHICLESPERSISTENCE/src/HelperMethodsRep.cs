@@ -1951,7 +1951,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     MainScript.VEHICLE_DESTROYED = true;
                 }
 
-                if (Function.Call<float>(Hash.GET_VEHICLE_ENGINE_HEALTH, VhKList[i]) <= 0f)
+                else if (Function.Call<float>(Hash.GET_VEHICLE_ENGINE_HEALTH, VhKList[i]) <= 0f)
                 {
                     UnsaveVehicle(VhKList[i], avatar, 0);
 
@@ -1966,7 +1966,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     MainScript.VEHICLE_DESTROYED = true;
                 }
 
-                if (VhKList[i].ClassType == VehicleClass.Helicopters && VhKList[i].IsDead)
+                else if (VhKList[i].ClassType == VehicleClass.Helicopters && VhKList[i].IsDead)
                 {
                     UnsaveVehicle(VhKList[i], avatar, 0);
 
@@ -1981,7 +1981,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     MainScript.VEHICLE_DESTROYED = true;
                 }
 
-                if (VhKList[i].IsInWater && !VhKList[i].EngineRunning && (VhKList[i].ClassType != VehicleClass.Boats))
+                else if (VhKList[i].IsInWater && !VhKList[i].EngineRunning && (VhKList[i].ClassType != VehicleClass.Boats))
                 {
                     UnsaveVehicle(VhKList[i], avatar, 0);
 

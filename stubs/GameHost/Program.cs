@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using GTA;
 using GTA.Math;
@@ -43,6 +44,7 @@ namespace GameHost
                 {
                     int frames = Run(words);
                     for (int i = 0; i < frames; i++) Script.Frame();
+                    Settle();
                 }
                 catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
                 {
@@ -129,6 +131,25 @@ namespace GameHost
                     return Say("unknown command " + w[0]);
             }
             return 1;
+        }
+
+        /// <summary>
+        /// Lets background work the scripts started (a file written on the thread pool) finish before the next command,
+        /// as it does in the game while the player gets to the next action; otherwise a quit would cut it off.
+        /// </summary>
+        static void Settle()
+        {
+            // Queued after the scripts' work items, so by the time it runs they have all started.
+            var reached = new ManualResetEvent(false);
+            ThreadPool.QueueUserWorkItem(_ => reached.Set());
+            reached.WaitOne(5000);
+            for (int waited = 0; waited < 5000; waited += 10)
+            {
+                ThreadPool.GetAvailableThreads(out int available, out _);
+                ThreadPool.GetMaxThreads(out int max, out _);
+                if (available == max) return;
+                Thread.Sleep(10);
+            }
         }
 
         static int Say(string text)
