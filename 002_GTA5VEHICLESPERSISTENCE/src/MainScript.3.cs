@@ -185,6 +185,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                 // RelatedVehicle may be null for records that were never spawned,
                                 // so ?. skips them.
                                 veh.RelatedVehicle?.Delete();
+                                avatar.ActiveVehicles.Remove(veh.ID);
                                 veh.InRange = false;
                             }
                         }
