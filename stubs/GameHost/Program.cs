@@ -104,12 +104,15 @@ namespace GameHost
                     Console.WriteLine("[world] {0} is destroyed", current);
                     break;
                 case "switch":
-                    Game.Switch((PedHash)Enum.Parse(typeof(PedHash), w[1], true));
+                    var character = (PedHash)Enum.Parse(typeof(PedHash), w[1], true);
+                    Game.Switch(character);
+                    Console.WriteLine("[world] switching to {0}", character);
                     break;
                 case "press":
                 case "down":
                 case "up":
                     var key = (Keys)Enum.Parse(typeof(Keys), w[1], true);
+                    Console.WriteLine("[host] {0} {1}", key, w[0] == "press" ? "pressed" : w[0]);
                     if (w[0] != "up")
                     {
                         Game.Key(key, true);
@@ -123,13 +126,16 @@ namespace GameHost
                     break;
                 case "pad":
                     int held = int.Parse(w[1]);
+                    Console.WriteLine("[host] gamepad: {0} held, {1} pressed", held, w[2]);
                     Game.Held.Add(held);
                     Game.JustPressed.Add(int.Parse(w[2]));
                     Script.Frame();
                     Game.Held.Remove(held);
                     return 0;
                 case "tick":
-                    return w.Length > 1 ? int.Parse(w[1]) : 1;
+                    int ticks = w.Length > 1 ? int.Parse(w[1]) : 1;
+                    Console.WriteLine("[host] {0} frames pass", ticks);
+                    return ticks;
                 default:
                     return Say("unknown command " + w[0]);
             }

@@ -66,7 +66,7 @@ namespace VehiclesPersistence.Tests
                 string output = game.Play("spawn phantom 3 0 0", "enter", "press F9", "tick 2", "trailer trailers", "tick 2",
                     "down T", "press F9", "up T", "tick 3", "exit", "tick 3");
                 Assert.Contains("[big message] Trailer Saved | Total Number Of Saved Vehicles Now", output);
-                Assert.DoesNotContain("[host]", output.Substring(output.IndexOf('\n')));
+                Assert.DoesNotContain("failed", output);
                 string[] saves = game.Saves("Franklin");
                 string truck = saves.Single(f => f.EndsWith("-PHANTOM.xml") && Field(f, "HasTrailer") == "true");
                 string trailer = saves.Single(f => f.EndsWith("-TRAILERS.xml"));
