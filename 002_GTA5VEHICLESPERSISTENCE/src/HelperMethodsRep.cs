@@ -710,9 +710,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     searchZoneNames[0] = World.GetZoneName(new Vector2(_lookupPositions[0].X, _lookupPositions[0].Y));
                 }
 
-                if (searchZoneNames[1] != World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[2].Y)))
+                if (searchZoneNames[1] != World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[1].Y)))
                 {
-                    searchZoneNames[1] = World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[2].Y));
+                    searchZoneNames[1] = World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[1].Y));
                 }
 
                 if (searchZoneNames[2] != World.GetZoneName(new Vector2(_lookupPositions[2].X, _lookupPositions[2].Y)))
@@ -886,9 +886,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     searchZoneNames[0] = World.GetZoneName(new Vector2(_lookupPositions[0].X, _lookupPositions[0].Y));
                 }
 
-                if (searchZoneNames[1] != World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[2].Y)))
+                if (searchZoneNames[1] != World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[1].Y)))
                 {
-                    searchZoneNames[1] = World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[2].Y));
+                    searchZoneNames[1] = World.GetZoneName(new Vector2(_lookupPositions[1].X, _lookupPositions[1].Y));
                 }
 
                 if (searchZoneNames[2] != World.GetZoneName(new Vector2(_lookupPositions[2].X, _lookupPositions[2].Y)))

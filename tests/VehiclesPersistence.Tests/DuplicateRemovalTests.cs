@@ -56,8 +56,9 @@ namespace VehiclesPersistence.Tests
                     @"\[blip\] created #\d+ Waypoint colour 5 flashing route at \(120.5, -340, 15\)", host.Output.Substring(mark));
 
                 // Hidden saved blips are left alone.
+                mark = host.Output.Length;
                 host.Send("press F6");
-                mark = host.WaitFor(host.Output.Length, "[blip] removed");
+                mark = host.WaitFor(mark, "[blip] removed");
                 Locate(game, -50f, 60f, 0f);
                 host.WaitFor(mark, "(-50, 60, 0)");
                 string hidden = host.Quit().Substring(mark);

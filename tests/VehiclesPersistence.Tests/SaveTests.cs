@@ -70,6 +70,17 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void ASaveInTheZoneAheadComesBackWithinTheLoadDistance()
+        {
+            using (var game = new GameFolder())
+            {
+                game.Play("spawn adder 0 550 0", "goto 0 552 0", "enter", "press F9", "tick 3", "exit", "goto 0 0 0", "tick 3");
+                string output = game.Play("tick", "goto 0 400 0", "tick 3");
+                Assert.Contains("[world] appeared: ADDER", output);
+            }
+        }
+
+        [Fact]
         public void ExceptionsAreWrittenToTheErrorLog()
         {
             using (var game = new GameFolder())
