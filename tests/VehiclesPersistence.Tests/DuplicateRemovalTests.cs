@@ -87,18 +87,11 @@ namespace VehiclesPersistence.Tests
 
         public LiveHost(GameFolder game)
         {
-            var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameHost.exe"))
-            {
-                WorkingDirectory = game.Root,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(game.Root, "appdata");
-            _host = Process.Start(start);
+            _host = game.Start();
             _host.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _host.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
             _host.BeginOutputReadLine();
+            _host.BeginErrorReadLine();
             var until = DateTime.Now.AddSeconds(20);
             while (!Output.Contains("scripts running") && DateTime.Now < until) Thread.Sleep(50);
         }

@@ -43,8 +43,8 @@ namespace VehiclesPersistence.Tests
             File.WriteAllLines(Ini, File.ReadAllLines(Ini).Select(l => l.StartsWith(key + "=") ? key + "=" + value : l));
         }
 
-        /// <summary>Runs the host with these commands (then quit) and returns all it printed.</summary>
-        public string Play(params string[] commands)
+        /// <summary>Starts the host in the game folder, as the README starts it.</summary>
+        public Process Start()
         {
             var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameHost.exe"))
             {
@@ -56,7 +56,13 @@ namespace VehiclesPersistence.Tests
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Root, "appdata");
-            using (Process host = Process.Start(start))
+            return Process.Start(start);
+        }
+
+        /// <summary>Runs the host with these commands (then quit) and returns all it printed.</summary>
+        public string Play(params string[] commands)
+        {
+            using (Process host = Start())
             {
                 var error = host.StandardError.ReadToEndAsync();
                 foreach (string command in commands)
