@@ -38,8 +38,8 @@ namespace GTA
         public Model Model { get; internal set; }
         public bool IsPersistent { get; set; }
         public bool IsDead { get; internal set; }
-        public bool IsInWater { get; internal set; }
-        public bool IsInAir => false;
+        public bool IsInWater => Position.Z < 0f;
+        public bool IsInAir => Position.Z > 1f;
         public bool FreezePosition { get; set; }
         public Vector3 PositionNoOffset { set => Position = value; }
         public int Health { get; internal set; } = 1000;

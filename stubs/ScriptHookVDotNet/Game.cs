@@ -181,7 +181,6 @@ namespace GTA
                 PrimaryColor = colours[n % colours.Length],
                 SecondaryColor = colours[(n + 2) % colours.Length],
                 RadioStation = (RadioStation)(n % 19),
-                IsInWater = m.Class == VehicleClass.Boats,
             };
             vehicle.Position = position;
             Vehicles.Add(vehicle);

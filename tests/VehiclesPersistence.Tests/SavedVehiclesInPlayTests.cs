@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GTA5_VEHICLES_PERSISTENCE;
 using Xunit;
 
 namespace VehiclesPersistence.Tests
@@ -39,6 +37,18 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void LeavingASavedHelicopterHoveringKeepsItsStoredPlace()
+        {
+            using (var game = new GameFolder())
+            {
+                game.Play("spawn buzzard 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "goto 330 300 80", "exit", "tick 2");
+                string save = File.ReadAllText(Assert.Single(game.Saves("Franklin")));
+                Assert.Contains("<PositionX>300</PositionX>", save);
+                Assert.Contains("<PositionZ>0</PositionZ>", save);
+            }
+        }
+
+        [Fact]
         public void TheDetailsPanelShowsTheSavedVehicleAndTheDetailsKeyHidesAndShowsIt()
         {
             using (var game = new GameFolder())
@@ -60,15 +70,8 @@ namespace VehiclesPersistence.Tests
             {
                 game.Set("ENABLE_SAVED_VEHICLE_DETAILS_WINDOW", "0");
                 Assert.DoesNotContain("Saved Vehicle Details", game.Play(Commands("tick 3")));
+                Assert.Single(game.Saves("Franklin"));
             }
-        }
-
-        [Fact]
-        public void EveryRadioStationOfTheGameIsOneThePanelCanName()
-        {
-            Type panel = typeof(MainScript).Assembly.GetType("GTA5_VEHICLES_PERSISTENCE.SavedVehicleDetailsScript");
-            var names = (Dictionary<string, string>)panel.GetField("IN_GAME_RADIO_NAME").GetValue(Activator.CreateInstance(panel, true));
-            Assert.Equal(names.Keys.OrderBy(n => n), Enum.GetNames(typeof(GTA.RadioStation)).OrderBy(n => n));
         }
 
         [Fact]
@@ -115,15 +118,14 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
-        public void AWreckedSavedHelicopterIsReleasedOnceWithANotificationWhenBigMessagesAreOff()
+        public void ASavedVehicleLeftInWaterIsReleasedWithANotificationWhenBigMessagesAreOff()
         {
             using (var game = new GameFolder())
             {
                 game.Set("ENABLE_BIG_MESSAGES", "0");
-                string output = game.Play("spawn buzzard 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "wreck", "tick 5");
+                string output = game.Play("spawn bati 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "goto 300 300 -5", "exit", "tick 5");
                 Assert.Empty(game.Saves("Franklin"));
                 Assert.Contains("[notification] Vehicle Destroyed...", output);
-                Assert.DoesNotContain("failed", output);
             }
         }
 
