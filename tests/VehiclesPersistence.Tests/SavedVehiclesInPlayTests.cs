@@ -123,7 +123,7 @@ namespace VehiclesPersistence.Tests
             using (var game = new GameFolder())
             {
                 game.Set("ENABLE_BIG_MESSAGES", "0");
-                string output = game.Play("spawn bati 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "goto 300 300 -5", "exit", "tick 5");
+                string output = game.Play(Commands("goto 300 300 -5", "exit", "tick 5"));
                 Assert.Empty(game.Saves("Franklin"));
                 Assert.Contains("[notification] Vehicle Destroyed...", output);
             }
