@@ -746,9 +746,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             UNSAVE_ACTION_PERFORMED = true;
                                         }
 
-                                        // DO_IT_ONCE is not cleared on this path, unlike the other
-                                        // release paths.
                                         Wait(200);
+                                        DO_IT_ONCE = false;
                                         IN_SAVED_VEHICLE = false;
 
                                         if (LOCATE_SAVED_VEHICLES)
@@ -1106,9 +1105,13 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             OPERATION_INFORMER.VehicleOwner = vehicleOwner;
                                             UNSAVE_ACTION_PERFORMED = true;
                                         }
+                                        else if (NOTIFICATIONS_ENABLED_AT_STARTUP == 1)
+                                        {
+                                            OPERATION_INFORMER.TypeOfOperation = OperationType.UnsaveVehicleNoBigMessage;
+                                            OPERATION_INFORMER.VehicleOwner = vehicleOwner;
+                                            UNSAVE_ACTION_PERFORMED = true;
+                                        }
 
-                                        // Only the big-message setting queues feedback here. There
-                                        // is no branch for notifications.
                                         Wait(200);
                                         DO_IT_ONCE = false;
 

@@ -195,8 +195,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
             }
 
             // During a mission, vehicles of the last-used saved model within 100 units of its
-            // stored position are deleted, unless they sit exactly at the stored position. This
-            // runs only when at least two such vehicles exist, so a single copy is never removed.
+            // stored position are deleted, unless they are the saved vehicle itself or sit exactly
+            // at the stored position. This runs only when at least two such vehicles exist, so a
+            // single copy is never removed.
             if (Game.MissionFlag)
             {
                 WAS_IN_MISSION = true;
@@ -213,9 +214,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     {
                         foreach (var nearbyVeh in nearbyVehs)
                         {
-                            // Exact Vector3 equality is used. Only a vehicle still at exactly the
-                            // stored coordinates is kept.
-                            if (nearbyVeh.Position != new Vector3(veh.PositionX, veh.PositionY, veh.PositionZ))
+                            // Exact Vector3 equality is used. Only the saved vehicle itself and a
+                            // vehicle still at exactly the stored coordinates are kept.
+                            if (nearbyVeh != veh.RelatedVehicle && nearbyVeh.Position != new Vector3(veh.PositionX, veh.PositionY, veh.PositionZ))
                             {
                                 nearbyVeh.Delete();
                             }
@@ -508,7 +509,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             // CustomSecondaryColor is set from CustomPrimaryColor,
                                             // the same as in every other restore branch in this
                                             // method.
-                                            Game.Player.Character.CurrentVehicle.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirVeh.CustomPrimaryColor);
+                                            Game.Player.Character.CurrentVehicle.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirVeh.CustomSecondaryColor);
                                             Game.Player.Character.CurrentVehicle.Livery = regoVirVeh.Livery;
                                         }
                                         // Clearing DO_IT_ONCE makes the enter-vehicle block
@@ -537,14 +538,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 // keeps this unlock, spawn, attach, relock order.
                                                 var OslRegister = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Game.Player.Character.CurrentVehicle.Position.X;
-                                                // The trailer record is moved to the truck's
-                                                // position plus 3 units on the world Y axis, using
-                                                // the truck's heading. For example, a truck at (100,
-                                                // 200, 30) gives a trailer spawn at (100, 203, 30).
-                                                // This offset is on the world Y axis, not along the
-                                                // heading.
-                                                regoVirTrail.PositionY = Game.Player.Character.CurrentVehicle.Position.Y + 3f;
+                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                // The trailer record is moved 3 units behind the
+                                                // truck, along its heading, with the truck's heading.
+                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTrailler = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -564,10 +561,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrailler;
                                                 ACTIVE_AVATAR.LastUsedTrailerID = regoVirTrail.ID;
                                                 ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
-                                                // The check uses the truck's SaveZone, but the
-                                                // removal uses the trailer's SaveZone. This runs
-                                                // only when both records are in zones that exist.
-                                                if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTruck.SaveZone))
+                                                if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
                                                 {
                                                     ACTIVE_AVATAR.VirtualVehicles[regoVirTrail.SaveZone].Remove(regoVirTrail);
                                                 }
@@ -591,8 +585,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                                                 var OslCitizen = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Game.Player.Character.CurrentVehicle.Position.X;
-                                                regoVirTrail.PositionY = Game.Player.Character.CurrentVehicle.Position.Y + 3f;
+                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTralCit = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -614,8 +608,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             {
                                                 var OslPrimrose = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Game.Player.Character.CurrentVehicle.Position.X;
-                                                regoVirTrail.PositionY = Game.Player.Character.CurrentVehicle.Position.Y + 3f;
+                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTralPri = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -635,7 +629,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 regoVirTrail.RelatedVehicle = regoTralPri;
                                                 regoVirTrail.InRange = true;
                                                 ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
-                                                if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTruck.SaveZone))
+                                                if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
                                                 {
                                                     ACTIVE_AVATAR.VirtualVehicles[regoVirTrail.SaveZone].Remove(regoVirTrail);
                                                 }
@@ -712,7 +706,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             regoVeh.PrimaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirDe.PrimaryColor);
                                             regoVeh.SecondaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirDe.SecondaryColor);
                                             regoVeh.CustomPrimaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomPrimaryColor);
-                                            regoVeh.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomPrimaryColor);
+                                            regoVeh.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomSecondaryColor);
                                             regoVeh.Livery = regoVirDe.Livery;
                                         }
                                     }
@@ -766,7 +760,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrail;
                                         ACTIVE_AVATAR.LastUsedTrailerID = regoVirTrail.ID;
                                         ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
-                                        if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTruck.SaveZone))
+                                        if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
                                         {
                                             ACTIVE_AVATAR.VirtualVehicles[regoVirTrail.SaveZone].Remove(regoVirTrail);
                                         }
@@ -942,7 +936,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             Game.Player.Character.CurrentVehicle.PrimaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirDe.PrimaryColor);
                                             Game.Player.Character.CurrentVehicle.SecondaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirDe.SecondaryColor);
                                             Game.Player.Character.CurrentVehicle.CustomPrimaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomPrimaryColor);
-                                            Game.Player.Character.CurrentVehicle.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomPrimaryColor);
+                                            Game.Player.Character.CurrentVehicle.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomSecondaryColor);
                                             Game.Player.Character.CurrentVehicle.Livery = regoVirDe.Livery;
                                         }
                                         DO_IT_ONCE = false;
@@ -970,8 +964,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 regoVirTruck.RelatedVehicle = Game.Player.Character.CurrentVehicle;
                                                 var OslSnail = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Game.Player.Character.CurrentVehicle.Position.X;
-                                                regoVirTrail.PositionY = Game.Player.Character.CurrentVehicle.Position.Y + 3f;
+                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTrailler = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -1006,8 +1000,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 }
                                                 var OslRare = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Game.Player.Character.CurrentVehicle.Position.X;
-                                                regoVirTrail.PositionY = Game.Player.Character.CurrentVehicle.Position.Y + 3f;
+                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTrailReq = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -1025,8 +1019,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             {
                                                 var OslNew = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Game.Player.Character.CurrentVehicle.Position.X;
-                                                regoVirTrail.PositionY = Game.Player.Character.CurrentVehicle.Position.Y + 3f;
+                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTraileNew = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -1043,10 +1037,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 regoVirTrail.RelatedVehicle = regoTraileNew;
                                                 regoVirTrail.InRange = true;
                                                 TRAILER_OWNER_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
-                                                // The check uses the truck's SaveZone while the
-                                                // removal uses the trailer's SaveZone, the same
-                                                // pairing as in the single-character mode.
-                                                if (TRAILER_OWNER_AVATAR.VirtualVehicles.ContainsKey(regoVirTruck.SaveZone))
+                                                if (TRAILER_OWNER_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
                                                 {
                                                     TRAILER_OWNER_AVATAR.VirtualVehicles[regoVirTrail.SaveZone].Remove(regoVirTrail);
                                                 }
@@ -1079,33 +1070,34 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     regoVirDe.Heading = regoPos.ToHeading();
                                     regoVirDe.RelatedVehicle = regoVeh;
                                     regoVirDe.InRange = true;
-                                    ACTIVE_AVATAR.ActiveVehicles[regoVirDe.ID] = regoVeh;
-                                    ACTIVE_AVATAR.LastUsedSaveVehicleID = regoVirDe.ID;
-                                    ACTIVE_AVATAR.VirtualVehicles[regoVirDe.SaveZone].Remove(regoVirDe);
-                                    if (!ACTIVE_AVATAR.VirtualVehicles.ContainsKey(ACTIVE_ZONE))
+                                    VEHICLE_OWNER_AVATAR = SCRIPT_HEART[regoVirDe.Owner.ToUpper()];
+                                    VEHICLE_OWNER_AVATAR.ActiveVehicles[regoVirDe.ID] = regoVeh;
+                                    VEHICLE_OWNER_AVATAR.LastUsedSaveVehicleID = regoVirDe.ID;
+                                    VEHICLE_OWNER_AVATAR.VirtualVehicles[regoVirDe.SaveZone].Remove(regoVirDe);
+                                    if (!VEHICLE_OWNER_AVATAR.VirtualVehicles.ContainsKey(ACTIVE_ZONE))
                                     {
                                         var regolista = new List<GtaVirtualVehicle>();
                                         regolista.Add(regoVirDe);
-                                        ACTIVE_AVATAR.VirtualVehicles.Add(ACTIVE_ZONE, regolista);
+                                        VEHICLE_OWNER_AVATAR.VirtualVehicles.Add(ACTIVE_ZONE, regolista);
                                     }
                                     else
                                     {
-                                        ACTIVE_AVATAR.VirtualVehicles[ACTIVE_ZONE].Add(regoVirDe);
+                                        VEHICLE_OWNER_AVATAR.VirtualVehicles[ACTIVE_ZONE].Add(regoVirDe);
                                     }
-                                    if (!ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID.ContainsKey(regoVirDe.ID))
+                                    if (!VEHICLE_OWNER_AVATAR.VirtualVehiclesPerZoneAndID.ContainsKey(regoVirDe.ID))
                                     {
-                                        ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID.Add(regoVirDe.ID, regoVirDe);
+                                        VEHICLE_OWNER_AVATAR.VirtualVehiclesPerZoneAndID.Add(regoVirDe.ID, regoVirDe);
                                     }
                                     else
                                     {
-                                        ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirDe.ID] = regoVirDe;
+                                        VEHICLE_OWNER_AVATAR.VirtualVehiclesPerZoneAndID[regoVirDe.ID] = regoVirDe;
                                     }
                                     if (regoVeh.ClassType == VehicleClass.Helicopters || regoVeh.ClassType == VehicleClass.Planes || regoVeh.ClassType == VehicleClass.Boats)
                                     {
                                         regoVeh.PrimaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirDe.PrimaryColor);
                                         regoVeh.SecondaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirDe.SecondaryColor);
                                         regoVeh.CustomPrimaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomPrimaryColor);
-                                        regoVeh.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomPrimaryColor);
+                                        regoVeh.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirDe.CustomSecondaryColor);
                                         regoVeh.Livery = regoVirDe.Livery;
                                     }
                                     DO_IT_ONCE = false;
@@ -1149,7 +1141,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrail;
                                         ACTIVE_AVATAR.LastUsedTrailerID = regoVirTrail.ID;
                                         ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
-                                        if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTruck.SaveZone))
+                                        if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
                                         {
                                             ACTIVE_AVATAR.VirtualVehicles[regoVirTrail.SaveZone].Remove(regoVirTrail);
                                         }
@@ -1437,7 +1429,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     HelperMethodsRep.RefreshBlips();
                                 }
                             }
-                            else if ((Game.Player.Character.LastVehicle != null && Game.Player.Character.LastVehicle.ClassType == VehicleClass.Helicopters) || ACTIVE_AVATAR.Character.LastVehicle.ClassType == VehicleClass.Planes)
+                            else if (Game.Player.Character.LastVehicle != null && (Game.Player.Character.LastVehicle.ClassType == VehicleClass.Helicopters || ACTIVE_AVATAR.Character.LastVehicle.ClassType == VehicleClass.Planes))
                             {
                                 if (!Game.Player.Character.LastVehicle.IsInAir && !Game.Player.Character.LastVehicle.IsDead)
                                 {
@@ -1542,10 +1534,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             HelperMethodsRep.RefreshBlips();
                         }
                         UNSAVED_VEHICLE_SAVED_TRAILER = false;
-                        // ATTACHED_TO_TRAILER is left true here, while the shared mode clears it
-                        // in the same case. The next vehicle entered then starts in the trailer
-                        // branch.
-                        ATTACHED_TO_TRAILER = true;
+                        ATTACHED_TO_TRAILER = false;
                     }
                     // Clearing these radio fields and DO_IT_ONCE on foot makes the next vehicle
                     // entry run its one-shot handling fully again.
@@ -1802,7 +1791,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     }
                                 }
                             }
-                            else if ((Game.Player.Character.LastVehicle != null && Game.Player.Character.LastVehicle.ClassType == VehicleClass.Helicopters) || Game.Player.Character.LastVehicle.ClassType == VehicleClass.Planes)
+                            else if (Game.Player.Character.LastVehicle != null && (Game.Player.Character.LastVehicle.ClassType == VehicleClass.Helicopters || Game.Player.Character.LastVehicle.ClassType == VehicleClass.Planes))
                             {
                                 if (!Game.Player.Character.LastVehicle.IsInAir && !Game.Player.Character.LastVehicle.IsDead)
                                 {
@@ -1988,11 +1977,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         {
                             var ownerVeh = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, ownerAvatar);
                             var saveData = new QuickVehDetails() { X = ownerVeh.PositionX, Y = ownerVeh.PositionY, Z = ownerVeh.PositionZ, H = ownerVeh.Heading, Zn = ownerVeh.SaveZone};
-                            // The check uses ownerVeh.ID, but the Add uses LastUsedSaveVehicleID.
-                            // Add throws if that key exists but differs from the checked one.
                             if (!TEMP_NO_POSITION_UPDATE_LIST.ContainsKey(ownerVeh.ID))
                             {
-                                TEMP_NO_POSITION_UPDATE_LIST.Add(ownerAvatar.LastUsedSaveVehicleID, saveData);
+                                TEMP_NO_POSITION_UPDATE_LIST.Add(ownerVeh.ID, saveData);
                             }
                             // _no_pos_update_check stops the snapshot from repeating while the
                             // player stays in the vehicle. It is cleared on foot.
@@ -2018,14 +2005,11 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             var saveTrailData = new QuickVehDetails() { X = trailerVeh.PositionX, Y = trailerVeh.PositionY, Z = trailerVeh.PositionZ, H = trailerVeh.Heading, Zn = trailerVeh.SaveZone };
                             if (!TEMP_NO_POSITION_UPDATE_LIST.ContainsKey(trailerVeh.ID))
                             {
-                                // The trailer key is written through
-                                // truckerAvatar.LastUsedTrailerID. In the shared mode this can
-                                // belong to a different avatar than trailerAvatar.
-                                TEMP_NO_POSITION_UPDATE_LIST.Add(truckerAvatar.LastUsedTrailerID, saveTrailData);
+                                TEMP_NO_POSITION_UPDATE_LIST.Add(trailerVeh.ID, saveTrailData);
                             }
                             if (!TEMP_NO_POSITION_UPDATE_LIST.ContainsKey(truckerVeh.ID))
                             {
-                                TEMP_NO_POSITION_UPDATE_LIST.Add(truckerAvatar.LastUsedSaveVehicleID, saveTruckData);
+                                TEMP_NO_POSITION_UPDATE_LIST.Add(truckerVeh.ID, saveTruckData);
                             }
                             _no_pos_update_check = true;
                         }

@@ -68,6 +68,20 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void InAllCharactersModeAnothersSavedCarLeftAtASwitchComesBackBesideTheCharacterUnderItsOwner()
+        {
+            using (var game = new GameFolder())
+            {
+                game.Set("ALL_CHARACTERS_VEHICLES_AVAILABLE", "1");
+                string output = game.Play("tick", "spawn adder 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "exit", "tick 3",
+                    "switch Michael", "tick 10", "enter", "goto 600 600 0", "tick 3", "switch Franklin", "tick 10", "switch Michael", "tick 30");
+                Assert.DoesNotContain("failed", output);
+                Assert.Contains("[world] appeared: ADDER '01SAN037' #3 MetallicSilver/MetallicBlue at (604, 600, 0)", AfterSwitch(output, 3));
+                Assert.EndsWith("-ADDER.xml", Assert.Single(game.Saves("Franklin")));
+            }
+        }
+
+        [Fact]
         public void AnotherPlayerModelSavesIntoOthers()
         {
             using (var game = new GameFolder())

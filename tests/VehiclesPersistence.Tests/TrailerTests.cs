@@ -76,6 +76,18 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void ACarSavedAfterLeavingAnUnsavedTruckWithASavedTrailerIsNotTakenForATrailerRig()
+        {
+            using (var game = new GameFolder())
+            {
+                string output = game.Play("spawn phantom 300 300 0", "goto 300 302 0", "enter", "trailer trailers", "tick 2",
+                    "down T", "press F9", "up T", "tick 3", "exit", "tick 3", "spawn adder 320 300 0", "goto 320 302 0", "enter", "press F9", "tick 3");
+                Assert.Contains("[big message] Vehicle Saved | Total Number Of Saved Vehicles Now 2", output);
+                Assert.DoesNotContain("[notification] In Saved Vehicle Free Trailer", output);
+            }
+        }
+
+        [Fact]
         public void TheReleaseKeyReleasesTruckAndTrailerOrWithTOnlyTheTrailer()
         {
             using (var game = new GameFolder())
