@@ -186,6 +186,26 @@ namespace VehiclesPersistenceLocator
 
             // Creating a FileSystemWatcher object to monitor 'save' directory for any changes
 
+            // SAVESDIR absent, empty or naming no folder leaves nothing to watch
+            if (!Directory.Exists(this._saved_vehicles_folder_path))
+            {
+                MessageBox.Show("The saved vehicles folder (SAVESDIR in scripts\\VehiclesPersistence\\VehiclesPersistence.ini) is not set or not found", "Saved Vehicles Folder Issue",
+                    MessageBoxButton.OK, MessageBoxImage.Hand);
+
+                // Shuting app down
+                this.Shutdown();
+
+                // Nothing more to do, just return !
+                return;
+            }
+
+            // A character's folder is made, as the mod makes it, when it is missing, so each
+            // watcher and list below has a folder to read. A folder already there is kept.
+            Directory.CreateDirectory(this._saved_vehicles_folder_path + "\\Franklin");
+            Directory.CreateDirectory(this._saved_vehicles_folder_path + "\\Michael");
+            Directory.CreateDirectory(this._saved_vehicles_folder_path + "\\Trevor");
+            Directory.CreateDirectory(this._saved_vehicles_folder_path + "\\Others");
+
             DirectoryInfo saved_veh_dir_info = new DirectoryInfo(this._saved_vehicles_folder_path);
 
 
@@ -308,6 +328,19 @@ namespace VehiclesPersistenceLocator
             // Making sure the splash window is closed
             this.splash.Close();
 
+            // A failure in DoWork leaves the lists partly filled, so the main window isn't shown
+            if (e.Error != null)
+            {
+                MessageBox.Show("Unable to load the saved vehicles\n" + e.Error.Message, "Loading Error",
+                    MessageBoxButton.OK, MessageBoxImage.Hand);
+
+                // Shuting app down
+                this.Shutdown();
+
+                // Nothing more to do, just return !
+                return;
+            }
+
             // MainWindow is assigned before Show. The rename code casts this.MainWindow to
             // MainWindow to read the selected tab.
             this.MainWindow = MyMainWindow;
@@ -348,8 +381,11 @@ namespace VehiclesPersistenceLocator
                     MessageBox.Show("Unable to perform a file copy operation\nmake sur you have high privileges or\ncontact the mod developer"
                         , "File Copy Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 
-                    // Shuting app down
-                    this.Shutdown();
+                    // Shuting app down, on the UI thread that owns the app
+                    this.Dispatcher.Invoke(() => this.Shutdown());
+
+                    // Nothing more to do, just return !
+                    return;
                 }
             }
 
@@ -509,13 +545,13 @@ namespace VehiclesPersistenceLocator
 
         /// <summary>
         /// Returns the saved-vehicles directory read from VehiclesPersistence.ini, or null when the
-        /// ini file or its SAVESDIR line is absent.
+        /// ini file or its SAVESDIR line is absent, and empty when its value is.
         /// </summary>
         private string RetrieveSavedVehiclesDirPath(string p_gta5_base_dir)
         {
             string vp_path = p_gta5_base_dir + "\\scripts\\VehiclesPersistence";
 
-            if (vp_path == null)
+            if (!Directory.Exists(vp_path))
                 return null;
 
             DirectoryInfo vp_dirInfo = new DirectoryInfo(vp_path);
@@ -537,10 +573,9 @@ namespace VehiclesPersistenceLocator
                     {
                         // Only the first line starting with SAVESDIR is used, and the text after
                         // the first '=' is taken. For example, "SAVESDIR=D:\Saves" gives
-                        // "D:\Saves". With RemoveEmptyEntries, a line with nothing after '=' has
-                        // no second element.
-                        savesdir = matchingStrings.FirstOrDefault().Split(new char[] { '=' },
-                            StringSplitOptions.RemoveEmptyEntries)[1];
+                        // "D:\Saves". A line with nothing after '=' gives an empty value, and a
+                        // later '=' stays in the path.
+                        savesdir = matchingStrings.FirstOrDefault().Split(new char[] { '=' }, 2)[1];
                         break;
                     }
                 }
@@ -971,8 +1006,17 @@ namespace VehiclesPersistenceLocator
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
             // Live events use the game's Thumbnails folder rather than the temp copies made at
-            // startup.
-            GtaVirtualVehicle gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
+            // startup. The game still holds a new file open while writing it, and opening it fails
+            // with a sharing violation until then, so it is read again until the game is done.
+            GtaVirtualVehicle gvv = null;
+            while (gvv == null)
+            {
+                try
+                {
+                    gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
+                }
+                catch (IOException ex) when (ex.HResult == unchecked((int)0x80070020)) { }
+            }
 
             #region Switch
             // Collections bound to the UI are changed only on the UI thread, through
