@@ -26,6 +26,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
         //Lost vehicle validation
         bool _lost_vh_found;
         GTA.Math.Vector3 _lost_vh_pos = GTA.Math.Vector3.Zero;
+        Blip _lost_vh_blip;
 
         public DuplicateRemover()
         {
@@ -48,18 +49,27 @@ namespace GTA5_VEHICLES_PERSISTENCE
             // The writer may still hold the file when Created fires, so a short pause comes before
             // reading it.
             Thread.Sleep(200);
-            if (File.Exists(e.FullPath))
+            try
             {
-                string[] _file = File.ReadAllLines(e.FullPath);
+                if (File.Exists(e.FullPath))
+                {
+                    string[] _file = File.ReadAllLines(e.FullPath);
 
-                // The file holds x, y and z on its first three lines, parsed with the current
-                // culture's number format.
-                float _x = float.Parse(_file[0]);
-                float _y = float.Parse(_file[1]);
-                float _z = float.Parse(_file[2]);
+                    // The file holds x, y and z on its first three lines, parsed with the current
+                    // culture's number format.
+                    float _x = float.Parse(_file[0]);
+                    float _y = float.Parse(_file[1]);
+                    float _z = float.Parse(_file[2]);
 
-                _lost_vh_pos = new GTA.Math.Vector3(_x, _y, _z);
-                _lost_vh_found = true;
+                    _lost_vh_pos = new GTA.Math.Vector3(_x, _y, _z);
+                    _lost_vh_found = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                // A file still held, short or not numbers is logged and dropped: an exception
+                // left on the watcher's thread would end the game.
+                Logger.Log(ex);
             }
         }
 
@@ -82,7 +92,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     VH = SurroundingVehicles[N];
 
                 // Vehicles tied to the player's avatar are never treated as duplicates.
-                if (VH.GetOwnerAvatar() == null) //If surrounding collection vh doesnt belongs to our player avatar
+                if (SurroundingVehicles.Count > 0 && VH.GetOwnerAvatar() == null) //If surrounding collection vh doesnt belongs to our player avatar
                 {
                     GtaVirtualVehicle _matching_gvv = null; //referncve returning out parameter
 
@@ -150,7 +160,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 if (MainScript.LOCATE_SAVED_VEHICLES)
                     HelperMethodsRep.RefreshBlips();
 
-                Blip _lost_vh_blip = World.CreateBlip(_lost_vh_pos);
+                // The route blip of the report before goes, so one route shows at a time.
+                _lost_vh_blip?.Remove();
+                _lost_vh_blip = World.CreateBlip(_lost_vh_pos);
                 _lost_vh_blip.Sprite = BlipSprite.Waypoint;
                 _lost_vh_blip.Color = BlipColor.Yellow;
                 _lost_vh_blip.IsFlashing = true;

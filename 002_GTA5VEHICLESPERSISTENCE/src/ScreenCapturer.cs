@@ -17,6 +17,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
         [DllImport("user32.dll", SetLastError = true)]
         private static extern bool GetWindowRect(IntPtr hwnd, out RECT lpRect);
 
+        [DllImport("user32.dll")]
+        static extern bool ClientToScreen(IntPtr hWnd, ref System.Drawing.Point lpPoint);
+
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT
         {
@@ -54,15 +57,19 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     using (Graphics g = Graphics.FromImage(CapturedBitmap))
                     {
                         // The client rectangle gives only the size, so the screen origin is the
-                        // window's top-left corner moved past the border and title bar.
-                        g.CopyFromScreen(new System.Drawing.Point(rct.Left + SystemInformation.Border3DSize.Width + 1, rct.Top + SystemInformation.CaptionHeight + 3), new System.Drawing.Point(0, 0), rect.Size);
+                        // client area's top-left corner, past any border and title bar the window has.
+                        System.Drawing.Point origin = new System.Drawing.Point(0, 0);
+                        ClientToScreen(hwnd, ref origin);
+                        g.CopyFromScreen(origin, new System.Drawing.Point(0, 0), rect.Size);
 
                         // The preview is always scaled to 220 by 140, whatever the window's aspect
                         // ratio.
-                        Image imagem_to_save = CapturedBitmap.GetThumbnailImage(220, 140, null, IntPtr.Zero);
-                        // This directory is not created here, so it must already exist before
-                        // saving.
-                        imagem_to_save.Save(_save_capture_path + String.Format(@"\{0}", p_file_name_with_extension), ImageFormat.Png);
+                        using (Image imagem_to_save = CapturedBitmap.GetThumbnailImage(220, 140, null, IntPtr.Zero))
+                        {
+                            // This directory is not created here, so it must already exist before
+                            // saving.
+                            imagem_to_save.Save(_save_capture_path + String.Format(@"\{0}", p_file_name_with_extension), ImageFormat.Png);
+                        }
                     }
                 }
             }

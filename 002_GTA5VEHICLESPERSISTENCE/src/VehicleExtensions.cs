@@ -19,13 +19,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 _vehCopy.ID = ID;
             }
             else {
-                // The clock parts are joined as unpadded decimal text in the order year, month,
-                // hour, minute, second, millisecond. So month 3, hour 9, minute 5, second 7 and
-                // millisecond 42 add "395742" after the year. The digit count varies with the
-                // time, and the day is not part of it.
-                _vehCopy.ID = Int64.Parse(
-                   string.Format($"{DateTime.Now.Year.ToString()}{DateTime.Now.Month.ToString()}{DateTime.Now.Hour.ToString()}") +
-                   string.Format($"{DateTime.Now.Minute.ToString()}{DateTime.Now.Second.ToString()}{DateTime.Now.Millisecond.ToString()}"));
+                // The clock is read once and written as padded digits in the order year, month,
+                // day, hour, minute, second, millisecond. So 9:05:07.042 on 3 March 2025 gives
+                // 20250303090507042: every ID has 17 digits.
+                _vehCopy.ID = Int64.Parse(DateTime.Now.ToString("yyyyMMddHHmmssfff", System.Globalization.CultureInfo.InvariantCulture));
 
             
             }
@@ -163,11 +160,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
             }
             else
             {
-                // The ID comes from the same unpadded clock concatenation as in
-                // ToGtaVirtualVehicle.
-                _vehCopy.ID = Int64.Parse(
-                   string.Format($"{DateTime.Now.Year.ToString()}{DateTime.Now.Month.ToString()}{DateTime.Now.Hour.ToString()}") +
-                   string.Format($"{DateTime.Now.Minute.ToString()}{DateTime.Now.Second.ToString()}{DateTime.Now.Millisecond.ToString()}"));
+                // The ID comes from the same padded clock digits as in ToGtaVirtualVehicle.
+                _vehCopy.ID = Int64.Parse(DateTime.Now.ToString("yyyyMMddHHmmssfff", System.Globalization.CultureInfo.InvariantCulture));
 
 
             }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -43,6 +44,24 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void AVehicleLastCheckedAndThenDrivenIsNotCheckedAgainWhileTheSnapshotIsEmpty()
+        {
+            using (var game = new GameFolder())
+            {
+                // Franklin rides Michael's bike, checked while it was parked and Michael's; turning all-characters mode off
+                // then leaves it owned by nobody (Michael has a vehicle in the zone Franklin rides into).
+                game.Set("ALL_CHARACTERS_VEHICLES_AVAILABLE", "1");
+                string output = game.Play("tick", "switch Michael", "tick 8", "goto 1400 -398 0", "spawn adder 1400 -400 0", "enter", "press F9",
+                    "tick 3", "exit", "goto 0 0 0", "spawn bati 3 0 0 MIKE", "enter", "press F9", "tick 3", "exit", "switch Franklin", "tick 40",
+                    "enter", "goto 1000 300 0", "tick 5", "press F7", "press Return", "press Down", "press Down", "press Down", "press Return",
+                    "press F7", "tick 40");
+                int off = output.IndexOf("[host] F7 pressed");
+                Assert.InRange(output.IndexOf("Franklin got into BATI"), 0, off);
+                Assert.DoesNotContain("gone: BATI", output.Substring(off));
+            }
+        }
+
+        [Fact]
         public void ANewVhTxtPutsAFlashingWaypointWithARouteAfterRefreshingTheShownBlips()
         {
             using (var game = new GameFolder())
@@ -54,8 +73,9 @@ namespace VehiclesPersistence.Tests
                 host.WaitFor(mark, "Waypoint");
                 Assert.Matches(@"\[blip\] removed #\d+\s+\[blip\] created #\d+ PersonalVehicleCar colour 5 'ADDER' at \(300, 302, 0\)\s+" +
                     @"\[blip\] created #\d+ Waypoint colour 5 flashing route at \(120.5, -340, 15\)", host.Output.Substring(mark));
+                string first = Regex.Match(host.Output.Substring(mark), @"(#\d+) Waypoint").Groups[1].Value;
 
-                // Hidden saved blips are left alone.
+                // Hidden saved blips are left alone; the route before goes.
                 mark = host.Output.Length;
                 host.Send("press F6");
                 mark = host.WaitFor(mark, "[blip] removed");
@@ -63,6 +83,7 @@ namespace VehiclesPersistence.Tests
                 host.WaitFor(mark, "(-50, 60, 0)");
                 string hidden = host.Quit().Substring(mark);
                 Assert.Contains("Waypoint colour 5 flashing route at (-50, 60, 0)", hidden);
+                Assert.Matches(@"\[blip\] removed " + first + @"\s", hidden);
                 Assert.DoesNotContain("PersonalVehicleCar", hidden);
             }
         }
