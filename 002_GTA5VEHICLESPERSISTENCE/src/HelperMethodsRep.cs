@@ -114,7 +114,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
             {
                 GtaVirtualVehicle ownerVehicle = owner.VirtualVehiclesPerZoneAndID[truckerID];
                 ownerVehicle.TrailerID = tempVehicle.ID;
-                XmlSerializeOne(ownerVehicle, gav.SavedVehiclesDirectory);
+                XmlSerializeOne(ownerVehicle, owner.SavedVehiclesDirectory);
             }
             return tempVehicle.ID;
         }
@@ -195,6 +195,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 TrailerGvv.RelatedVehicle.IsPersistent = false;
 
                 TrailerAvatar.ActiveVehicles.Remove(TrailerGvv.ID);
+                TrailerAvatar.VirtualVehicles[TrailerGvv.SaveZone].Remove(TrailerGvv);
                 TrailerAvatar.VirtualVehiclesPerZoneAndID.Remove(TrailerGvv.ID);
 
                 DirectoryInfo directoryInfo = new DirectoryInfo(TrailerAvatar.SavedVehiclesDirectory);
@@ -203,7 +204,17 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     if (file.Name.StartsWith(TrailerGvv.ID.ToString()))
                     {
                         file.Delete();
-                        return;
+                        break;
+                    }
+                }
+
+                DirectoryInfo dits = new DirectoryInfo(Environment.CurrentDirectory + "\\scripts\\VehiclesPersistence\\Thumbnails");
+                foreach (FileInfo file in dits.GetFiles())
+                {
+                    if (file.Name.StartsWith(TrailerGvv.ID.ToString()))
+                    {
+                        file.Delete();
+                        break;
                     }
                 }
             };
@@ -329,8 +340,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 veh.PlaceOnGround();
             }
 
-            //Wait till vehicle is loaded
-            while (veh == null)
+            //Try once more if the vehicle is not loaded yet; null is returned if it still is not
+            if (veh == null)
             {
                 veh = World.CreateVehicle(new Model(gvv.ModelHash), new Vector3(gvv.PositionX, gvv.PositionY, gvv.PositionZ), gvv.Heading);
                 if (veh != null)
@@ -777,7 +788,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         // inside the loop. Enumerating it directly would throw.
                         var keyVal = MainScript.TEMP_NO_POSITION_UPDATE_LIST.ToList()[j];
 
-                        if(searchZoneNames.Contains(keyVal.Value.Zn))
+                        // The list is shared by every avatar, so only this avatar's records are
+                        // taken here.
+                        if(searchZoneNames.Contains(keyVal.Value.Zn) && avatar.VirtualVehiclesPerZoneAndID.ContainsKey(keyVal.Key))
                         {
                             //ALREADY SAVED CAR
                             var tempGvv = avatar.VirtualVehiclesPerZoneAndID[keyVal.Key];
@@ -794,10 +807,11 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     tempGvv.PositionY = keyVal.Value.Y;
                                     tempGvv.PositionZ = keyVal.Value.Z;
                                     tempGvv.Heading = keyVal.Value.H;
+                                    avatar.VirtualVehicles[tempGvv.SaveZone].Remove(tempGvv);
                                     tempGvv.SaveZone = keyVal.Value.Zn;
                                     RespawnVehicle(avatar, tempGvv);
-                                    // The record is added to the list for its new zone so later
-                                    // passes find it there.
+                                    // The record is moved from its old zone list to the list for
+                                    // its new zone so later passes find it there once.
                                     if (avatar.VirtualVehicles.ContainsKey(keyVal.Value.Zn))
                                     {
                                         avatar.VirtualVehicles[keyVal.Value.Zn].Add(tempGvv);
@@ -976,6 +990,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         tempGvv.PositionY = keyVal.Value.Y;
                                         tempGvv.PositionZ = keyVal.Value.Z;
                                         tempGvv.Heading = keyVal.Value.H;
+                                        ForMulti.VirtualVehicles[tempGvv.SaveZone].Remove(tempGvv);
                                         tempGvv.SaveZone = keyVal.Value.Zn;
                                         RespawnVehicle(ForMulti, tempGvv);
                                         if (ForMulti.VirtualVehicles.ContainsKey(keyVal.Value.Zn))
@@ -1139,7 +1154,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         var attachedTrail = GetTrailer(tempGvv.RelatedVehicle);
                         if(GetOwnerAvatar(attachedTrail) == null)
                         {
-                            attachedTrail.AddBlip();
+                            MainScript.MOD_BLIPS.Add(attachedTrail.AddBlip());
                             attachedTrail.CurrentBlip.Sprite = BlipSprite.Number10;
                             attachedTrail.CurrentBlip.Color = BlipColor.White;
                         }
@@ -1242,11 +1257,13 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                 Function.Call(Hash.SET_BLIP_COLOUR, tempBlip, gAvatar.LastUsedVehicleBlipColor);
                             }
                         
-                            // Marks the vehicle the player is driving, which requires the player
-                            // to be in a vehicle here.
-                            Blip tempTruckBlip = Game.Player.Character.CurrentVehicle.AddBlip();
-                            tempTruckBlip.Sprite = BlipSprite.PersonalVehicleCar;
-                            MainScript.MOD_BLIPS.Add(tempTruckBlip);
+                            // Marks the vehicle the player is driving, when the player is in one.
+                            if (Game.Player.Character.IsInVehicle())
+                            {
+                                Blip tempTruckBlip = Game.Player.Character.CurrentVehicle.AddBlip();
+                                tempTruckBlip.Sprite = BlipSprite.PersonalVehicleCar;
+                                MainScript.MOD_BLIPS.Add(tempTruckBlip);
+                            }
                         }
                     }                   
                 }
@@ -1728,9 +1745,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
             var tmp = World.GetNextPositionOnSidewalk(Game.Player.Character.Position);
             var tmp2 = World.GetNextPositionOnSidewalk(tmp);
 
-            // Takes the angle between two successive sidewalk points and adds 88 degrees to get a
-            // parking heading.
-            return Vector3.Angle(tmp, tmp2) + 88f;
+            // Takes the heading of the direction from one sidewalk point to the next and adds 88
+            // degrees to get a parking heading.
+            return (tmp2 - tmp).ToHeading() + 88f;
         }
 
         //RESPAWN/RELOAD VEHICLE

@@ -68,6 +68,17 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void WithUpdatesOffAnotherCharactersStoredPlaceIsLeftToItsOwner()
+        {
+            using (var game = new GameFolder())
+            {
+                game.Set("UPDATE_SAVED_VEHICLES_POSITIONS", "0");
+                string output = game.Play("tick", "spawn adder 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "exit", "switch Michael", "tick 10");
+                Assert.DoesNotContain("failed", output);
+            }
+        }
+
+        [Fact]
         public void AnotherPlayerModelSavesIntoOthers()
         {
             using (var game = new GameFolder())

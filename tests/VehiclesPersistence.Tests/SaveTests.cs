@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace VehiclesPersistence.Tests
@@ -77,6 +78,25 @@ namespace VehiclesPersistence.Tests
                 game.Play("spawn adder 0 550 0", "goto 0 552 0", "enter", "press F9", "tick 3", "exit", "goto 0 0 0", "tick 3");
                 string output = game.Play("tick", "goto 0 400 0", "tick 3");
                 Assert.Contains("[world] appeared: ADDER", output);
+            }
+        }
+
+        [Fact]
+        public void ASaveWhoseModelCannotBeCreatedDoesNotStopTheGame()
+        {
+            using (var game = new GameFolder())
+            {
+                game.Play("switch Michael", "tick 10", "spawn adder 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "exit", "goto 0 0 0", "tick 3");
+                string save = Assert.Single(game.Saves("Michael"));
+                File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "<ModelHash>.*</ModelHash>", "<ModelHash>12345</ModelHash>"));
+                // Michael's save, brought back by his script as Franklin comes near it.
+                game.Set("ALL_CHARACTERS_VEHICLES_AVAILABLE", "1");
+                using (var host = new LiveHost(game))
+                {
+                    host.Send("goto 300 290 0", "tick 3", "goto 1 2 0");
+                    host.WaitFor(0, "is at (1, 2, 0)");
+                    Assert.DoesNotContain("failed", host.Quit());
+                }
             }
         }
 

@@ -37,6 +37,20 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void WithUpdatesOffAVehicleBroughtBackToItsStoredPlaceIsListedOnceAndComesBackOnce()
+        {
+            using (var game = new GameFolder())
+            {
+                game.Set("UPDATE_SAVED_VEHICLES_POSITIONS", "0");
+                // Away and back twice, then all characters' vehicles on, Michael, off (Franklin's are cleared) and on again.
+                string output = game.Play(Commands("goto 300 480 0", "exit", "tick 3", "goto 300 -300 0", "tick 3", "goto 300 200 0", "tick 3",
+                    "goto 300 302 0", "enter", "tick 3", "goto 300 480 0", "exit", "tick 3", "press F7", "press Down", "press Return", "press Return",
+                    "press Down", "press Down", "press Down", "press Return", "switch Michael", "tick 10", "press Return", "tick 3", "press Return", "tick 3"));
+                Assert.Single(After(output, "the player is now Michael").Split('\n'), l => l.StartsWith("[world] appeared: ADDER"));
+            }
+        }
+
+        [Fact]
         public void LeavingASavedHelicopterHoveringKeepsItsStoredPlace()
         {
             using (var game = new GameFolder())
@@ -114,6 +128,12 @@ namespace VehiclesPersistence.Tests
                 string output = game.Play(Commands("wreck", "tick 5"));
                 Assert.Empty(game.Saves("Franklin"));
                 Assert.Contains("[big message] VEHICLE DESTROYED | TOTAL NUMBER OF SAVED VEHICLES NOW 0", output);
+            }
+            using (var game = new GameFolder())
+            {
+                string output = game.Play("spawn buzzard 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "wreck", "tick 5");
+                Assert.Empty(game.Saves("Franklin"));
+                Assert.DoesNotContain("failed", output);
             }
         }
 

@@ -39,6 +39,18 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
+        public void TheBlipsOfATrailerWhoseTruckWasWreckedAreDrawnWithThePlayerOnFoot()
+        {
+            using (var game = new GameFolder())
+            {
+                string output = game.Play("spawn phantom 300 300 0", "goto 300 302 0", "enter", "trailer trailers", "tick 2", "press F9", "tick 3",
+                    "wreck", "tick 5", "exit", "press F6", "tick 2", "press F6", "tick 2");
+                Assert.DoesNotContain("failed", output);
+                Assert.EndsWith("-TRAILERS.xml", Assert.Single(game.Saves("Franklin")));
+            }
+        }
+
+        [Fact]
         public void HoldingTSavesOnlyTheTrailer()
         {
             using (var game = new GameFolder())
