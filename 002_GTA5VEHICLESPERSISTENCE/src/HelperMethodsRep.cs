@@ -1026,13 +1026,13 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
 
                                             //RESPAW TRUCKER
-                                            var truckerGtaVV = ForMulti.VirtualVehiclesPerZoneAndID[tempGvv.TruckerID];
+                                            var truckerGtaVV = GetOwnerAvatar(tempGvv.TruckerID).VirtualVehiclesPerZoneAndID[tempGvv.TruckerID];
                                             truckerGtaVV.PositionX = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].X;
                                             truckerGtaVV.PositionY = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].Y;
                                             truckerGtaVV.PositionZ = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].Z;
                                             truckerGtaVV.Heading = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].H;
                                             truckerGtaVV.SaveZone = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].Zn;
-                                            ForMulti.VirtualVehiclesPerZoneAndID[tempGvv.TruckerID] = truckerGtaVV;
+                                            GetOwnerAvatar(tempGvv.TruckerID).VirtualVehiclesPerZoneAndID[tempGvv.TruckerID] = truckerGtaVV;
                                             RespawnVehicle(ForMulti, tempGvv);
 
 

@@ -138,8 +138,12 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         // Only index 0 of the first zone's list is used. An empty list in that
                         // zone would throw here.
                         var loadedVeh = HelperMethodsRep.VehicleReload(ACTIVE_AVATAR.VirtualVehicles[pair.Key][0]);
-                        loadedVeh.IsPersistent = false;
-                        loadedVeh.Delete();
+                        // VehicleReload gives null for a model the game cannot create.
+                        if (loadedVeh != null)
+                        {
+                            loadedVeh.IsPersistent = false;
+                            loadedVeh.Delete();
+                        }
                         break;
                     }
                 }

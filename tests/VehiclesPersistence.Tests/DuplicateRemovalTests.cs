@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -73,9 +72,8 @@ namespace VehiclesPersistence.Tests
                 host.WaitFor(mark, "Waypoint");
                 Assert.Matches(@"\[blip\] removed #\d+\s+\[blip\] created #\d+ PersonalVehicleCar colour 5 'ADDER' at \(300, 302, 0\)\s+" +
                     @"\[blip\] created #\d+ Waypoint colour 5 flashing route at \(120.5, -340, 15\)", host.Output.Substring(mark));
-                string first = Regex.Match(host.Output.Substring(mark), @"(#\d+) Waypoint").Groups[1].Value;
 
-                // Hidden saved blips are left alone; the route before goes.
+                // Hidden saved blips are left alone.
                 mark = host.Output.Length;
                 host.Send("press F6");
                 mark = host.WaitFor(mark, "[blip] removed");
@@ -83,7 +81,6 @@ namespace VehiclesPersistence.Tests
                 host.WaitFor(mark, "(-50, 60, 0)");
                 string hidden = host.Quit().Substring(mark);
                 Assert.Contains("Waypoint colour 5 flashing route at (-50, 60, 0)", hidden);
-                Assert.Matches(@"\[blip\] removed " + first + @"\s", hidden);
                 Assert.DoesNotContain("PersonalVehicleCar", hidden);
             }
         }

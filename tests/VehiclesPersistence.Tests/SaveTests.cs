@@ -86,11 +86,10 @@ namespace VehiclesPersistence.Tests
         {
             using (var game = new GameFolder())
             {
-                game.Play("switch Michael", "tick 10", "spawn adder 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "exit", "goto 0 0 0", "tick 3");
-                string save = Assert.Single(game.Saves("Michael"));
+                game.Play("spawn adder 300 300 0", "goto 300 302 0", "enter", "press F9", "tick 3", "exit", "goto 0 0 0", "tick 3");
+                string save = Assert.Single(game.Saves("Franklin"));
                 File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "<ModelHash>.*</ModelHash>", "<ModelHash>12345</ModelHash>"));
-                // Michael's save, brought back by his script as Franklin comes near it.
-                game.Set("ALL_CHARACTERS_VEHICLES_AVAILABLE", "1");
+                // Reloaded once at the start, then brought back as the player comes near it.
                 using (var host = new LiveHost(game))
                 {
                     host.Send("goto 300 290 0", "tick 3", "goto 1 2 0");

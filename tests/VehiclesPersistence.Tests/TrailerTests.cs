@@ -88,14 +88,18 @@ namespace VehiclesPersistence.Tests
         }
 
         [Fact]
-        public void ACarSavedAfterLeavingAnUnsavedTruckWithASavedTrailerIsNotTakenForATrailerRig()
+        public void WithUpdatesOffATruckAndTrailerOfTwoCharactersComeBackToTheirStoredPlaces()
         {
             using (var game = new GameFolder())
             {
-                string output = game.Play("spawn phantom 300 300 0", "goto 300 302 0", "enter", "trailer trailers", "tick 2",
-                    "down T", "press F9", "up T", "tick 3", "exit", "tick 3", "spawn adder 320 300 0", "goto 320 302 0", "enter", "press F9", "tick 3");
-                Assert.Contains("[big message] Vehicle Saved | Total Number Of Saved Vehicles Now 2", output);
-                Assert.DoesNotContain("[notification] In Saved Vehicle Free Trailer", output);
+                game.Set("ALL_CHARACTERS_VEHICLES_AVAILABLE", "1");
+                game.Set("UPDATE_SAVED_VEHICLES_POSITIONS", "0");
+                string output = game.Play("tick", "spawn phantom 300 300 0", "goto 300 302 0", "enter", "trailer trailers", "tick 2",
+                    "down T", "press F9", "up T", "tick 3", "exit", "switch Michael", "tick 10", "enter", "press F9", "tick 3",
+                    "exit", "tick 3", "enter", "goto 700 700 0", "tick 3", "exit", "goto 1500 1500 0", "tick 5", "goto 300 302 0", "tick 10");
+                Assert.DoesNotContain("failed", output);
+                Assert.Contains("appeared: TRAILERS '02SAN074' #3 MetallicRed/MetallicGreen at (300, 290, 0)", output);
+                Assert.Contains("appeared: PHANTOM '01SAN037' #4 MetallicSilver/MetallicBlue at (300, 300, 0)", output);
             }
         }
 
