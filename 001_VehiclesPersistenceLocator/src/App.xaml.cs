@@ -1088,7 +1088,16 @@ namespace VehiclesPersistenceLocator
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
 
-            GtaVirtualVehicle gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
+            // As for a new file, a save the game is still writing is read again once it is done.
+            GtaVirtualVehicle gvv = null;
+            while (gvv == null)
+            {
+                try
+                {
+                    gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
+                }
+                catch (IOException ex) when (ex.HResult == unchecked((int)0x80070020)) { }
+            }
 
             switch (gvv.VehicleType)
             {
