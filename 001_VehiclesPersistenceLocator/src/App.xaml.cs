@@ -1000,23 +1000,32 @@ namespace VehiclesPersistenceLocator
             * Methods as Event Handlers for FileSystemWatchers
             */
 
+        /// <summary>
+        /// Reads a save file that the game may still be writing: while the game holds it open,
+        /// opening it fails with a sharing violation, so it is read again until the game is done.
+        /// </summary>
+        private GtaVirtualVehicle ReadSaveOnceWritten(string p_XmlfilePath, string p_char_name)
+        {
+            GtaVirtualVehicle gvv = null;
+            while (gvv == null)
+            {
+                try
+                {
+                    gvv = GenerateGtaVirtualVehicleFromXmlFile(p_XmlfilePath, _saved_captures_folder_path, p_char_name);
+                }
+                catch (IOException ex) when (ex.HResult == unchecked((int)0x80070020)) { }
+            }
+            return gvv;
+        }
+
         private void _Watcher_Created(object sender, FileSystemEventArgs e)
         {
             // determine which char is it for...
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
             // Live events use the game's Thumbnails folder rather than the temp copies made at
-            // startup. The game still holds a new file open while writing it, and opening it fails
-            // with a sharing violation until then, so it is read again until the game is done.
-            GtaVirtualVehicle gvv = null;
-            while (gvv == null)
-            {
-                try
-                {
-                    gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
-                }
-                catch (IOException ex) when (ex.HResult == unchecked((int)0x80070020)) { }
-            }
+            // startup.
+            GtaVirtualVehicle gvv = ReadSaveOnceWritten(e.FullPath, _char_name);
 
             #region Switch
             // Collections bound to the UI are changed only on the UI thread, through
@@ -1088,16 +1097,7 @@ namespace VehiclesPersistenceLocator
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
 
-            // As for a new file, a save the game is still writing is read again once it is done.
-            GtaVirtualVehicle gvv = null;
-            while (gvv == null)
-            {
-                try
-                {
-                    gvv = GenerateGtaVirtualVehicleFromXmlFile(e.FullPath, _saved_captures_folder_path, _char_name);
-                }
-                catch (IOException ex) when (ex.HResult == unchecked((int)0x80070020)) { }
-            }
+            GtaVirtualVehicle gvv = ReadSaveOnceWritten(e.FullPath, _char_name);
 
             switch (gvv.VehicleType)
             {

@@ -1026,13 +1026,14 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
 
                                             //RESPAW TRUCKER
-                                            var truckerGtaVV = GetOwnerAvatar(tempGvv.TruckerID).VirtualVehiclesPerZoneAndID[tempGvv.TruckerID];
+                                            GameAvatar truckerAvatar = GetOwnerAvatar(tempGvv.TruckerID);
+                                            var truckerGtaVV = truckerAvatar.VirtualVehiclesPerZoneAndID[tempGvv.TruckerID];
                                             truckerGtaVV.PositionX = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].X;
                                             truckerGtaVV.PositionY = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].Y;
                                             truckerGtaVV.PositionZ = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].Z;
                                             truckerGtaVV.Heading = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].H;
                                             truckerGtaVV.SaveZone = MainScript.TEMP_NO_POSITION_UPDATE_LIST[tempGvv.TruckerID].Zn;
-                                            GetOwnerAvatar(tempGvv.TruckerID).VirtualVehiclesPerZoneAndID[tempGvv.TruckerID] = truckerGtaVV;
+                                            truckerAvatar.VirtualVehiclesPerZoneAndID[tempGvv.TruckerID] = truckerGtaVV;
                                             RespawnVehicle(ForMulti, tempGvv);
 
 

@@ -510,9 +510,6 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             Game.Player.Character.CurrentVehicle.PrimaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirVeh.PrimaryColor);
                                             Game.Player.Character.CurrentVehicle.SecondaryColor = (VehicleColor)Enum.Parse(typeof(VehicleColor), regoVirVeh.SecondaryColor);
                                             Game.Player.Character.CurrentVehicle.CustomPrimaryColor = HelperMethodsRep.ColorFromARGB(regoVirVeh.CustomPrimaryColor);
-                                            // CustomSecondaryColor is set from CustomPrimaryColor,
-                                            // the same as in every other restore branch in this
-                                            // method.
                                             Game.Player.Character.CurrentVehicle.CustomSecondaryColor = HelperMethodsRep.ColorFromARGB(regoVirVeh.CustomSecondaryColor);
                                             Game.Player.Character.CurrentVehicle.Livery = regoVirVeh.Livery;
                                         }
@@ -542,10 +539,11 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 // keeps this unlock, spawn, attach, relock order.
                                                 var OslRegister = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
+                                                Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
+                                                regoVirTrail.PositionX = behindTruck.X;
                                                 // The trailer record is moved 3 units behind the
                                                 // truck, along its heading, with the truck's heading.
-                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
+                                                regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTrailler = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -589,8 +587,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                                                 var OslCitizen = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
-                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
+                                                Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
+                                                regoVirTrail.PositionX = behindTruck.X;
+                                                regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTralCit = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -612,8 +611,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             {
                                                 var OslPrimrose = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
-                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
+                                                Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
+                                                regoVirTrail.PositionX = behindTruck.X;
+                                                regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTralPri = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -968,8 +968,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 regoVirTruck.RelatedVehicle = Game.Player.Character.CurrentVehicle;
                                                 var OslSnail = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
-                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
+                                                Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
+                                                regoVirTrail.PositionX = behindTruck.X;
+                                                regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTrailler = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -1004,8 +1005,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 }
                                                 var OslRare = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
-                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
+                                                Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
+                                                regoVirTrail.PositionX = behindTruck.X;
+                                                regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTrailReq = HelperMethodsRep.VehicleReload(regoVirTrail);
@@ -1023,8 +1025,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             {
                                                 var OslNew = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
-                                                regoVirTrail.PositionX = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).X;
-                                                regoVirTrail.PositionY = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f).Y;
+                                                Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
+                                                regoVirTrail.PositionX = behindTruck.X;
+                                                regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
                                                 Vehicle regoTraileNew = HelperMethodsRep.VehicleReload(regoVirTrail);
