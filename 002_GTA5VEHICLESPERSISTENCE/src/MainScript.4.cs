@@ -25,15 +25,15 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
             // Collects the save IDs of this owner's active vehicles whose entity is the one the
             // player sits in; it is empty when the player is on foot or in an unsaved vehicle.
-            IEnumerable<long> l = VehicleOwner.ActiveVehicles.Where(kvp => kvp.Value == Game.Player.Character.CurrentVehicle).Select(kvp => kvp.Key);
+            IEnumerable<long> savedVehicleIDs = VehicleOwner.ActiveVehicles.Where(kvp => kvp.Value == Game.Player.Character.CurrentVehicle).Select(kvp => kvp.Key);
 
             // With no match, IN_SAVED_VEHICLE stays true but no ID, flag or last avatar is
             // recorded.
-            if (l.Any())
+            if (savedVehicleIDs.Any())
             {
                 // Only the first matching ID is used if more than one entry points at the same
                 // vehicle.
-                VehicleOwner.LastUsedSaveVehicleID = l.FirstOrDefault();
+                VehicleOwner.LastUsedSaveVehicleID = savedVehicleIDs.FirstOrDefault();
 
                 // Setting this flag here is required at character switch because the other caller is in the main loop
                 // which takes care of it when character is not switching. However when character is switching this

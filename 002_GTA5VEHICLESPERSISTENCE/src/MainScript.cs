@@ -93,12 +93,12 @@ namespace GTA5_VEHICLES_PERSISTENCE
         public static bool CLEAN_BLIPS_AT_STARTUP { get; set; }
         /// <summary>
         /// Nullable so that null can stand for a third state besides completed and not completed;
-        /// the value is kept in the field aq.
+        /// the value is kept in the field _switchCompleted.
         /// </summary>
         public static bool? SWITCH_COMPLETED
         {
-            get { return aq; }
-            set { aq = value; }
+            get { return _switchCompleted; }
+            set { _switchCompleted = value; }
         }
         public static bool BLIPS_ACTUALIZED { get; set; }
         public static bool WAS_IN_MISSION { get; set; }
@@ -146,7 +146,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
         private bool _no_pos_update_check = false;
         private bool _no_rt_owner_check = false;
         private bool _game_blips_reset = false;
-        private static bool? aq;
+        private static bool? _switchCompleted;
         public MainScript()
         {
             SCRIPT_HEART = new Dictionary<string, GameAvatar>();
@@ -253,9 +253,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
             // The folder lookups below compare names ignoring case, so an existing "FRANKLIN" or
             // "franklin" folder is reused instead of a second one being created.
-            DirectoryInfo r = new DirectoryInfo(MOD_SAVE_DIR);
+            DirectoryInfo modSaveDir = new DirectoryInfo(MOD_SAVE_DIR);
 
-            DirectoryInfo[] existingDirs = r.GetDirectories();
+            DirectoryInfo[] existingDirs = modSaveDir.GetDirectories();
 
             GameAvatar franklin = new GameAvatar();
 
