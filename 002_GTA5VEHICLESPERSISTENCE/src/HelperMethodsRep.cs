@@ -166,8 +166,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         }
                     }
 
-                    DirectoryInfo dits = new DirectoryInfo(Environment.CurrentDirectory + "\\scripts\\VehiclesPersistence\\Thumbnails");
-                    foreach (FileInfo file in dits.GetFiles())
+                    DirectoryInfo thumbnailsDir = new DirectoryInfo(Environment.CurrentDirectory + "\\scripts\\VehiclesPersistence\\Thumbnails");
+                    foreach (FileInfo file in thumbnailsDir.GetFiles())
                     {
                         if (file.Name.StartsWith(tempID.ToString()))
                         {
@@ -208,8 +208,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     }
                 }
 
-                DirectoryInfo dits = new DirectoryInfo(Environment.CurrentDirectory + "\\scripts\\VehiclesPersistence\\Thumbnails");
-                foreach (FileInfo file in dits.GetFiles())
+                DirectoryInfo thumbnailsDir = new DirectoryInfo(Environment.CurrentDirectory + "\\scripts\\VehiclesPersistence\\Thumbnails");
+                foreach (FileInfo file in thumbnailsDir.GetFiles())
                 {
                     if (file.Name.StartsWith(TrailerGvv.ID.ToString()))
                     {
@@ -562,9 +562,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     veh.NeonLightsColor = ColorFromARGB(gvv.NeonLightsColor);
                     if (gvv.NeonLightsPos.Count != 0)
                     {
-                        foreach (var neojun in gvv.NeonLightsPos)
+                        foreach (var neonLight in gvv.NeonLightsPos)
                         {
-                            veh.SetNeonLightsOn(neojun, true);
+                            veh.SetNeonLightsOn(neonLight, true);
                         }
                     }
                 }
@@ -660,15 +660,14 @@ namespace GTA5_VEHICLES_PERSISTENCE
         //SERIALIZATION STRING TO COLOR
         private static Int32[] FormatColor(String colorString)
         {
-            //Remove all non numerical characters
             Int32 start = colorString.IndexOf('[');
             // Keeps only the text between '[' and the closing ']'. For "Color [A=255, R=10, G=20,
             // B=30]" this leaves "A=255, R=10, G=20, B=30".
-            String temp = colorString.Remove(0, start + 1).TrimEnd(']');
+            String argbText = colorString.Remove(0, start + 1).TrimEnd(']');
 
             //Split the string and put into array
             Char[] delim = { ',' };
-            String[] values = temp.Split(delim, StringSplitOptions.RemoveEmptyEntries);
+            String[] values = argbText.Split(delim, StringSplitOptions.RemoveEmptyEntries);
 
             //Create a new 4 digit int array
             Int32[] parsed = new Int32[4];
@@ -693,16 +692,16 @@ namespace GTA5_VEHICLES_PERSISTENCE
         }
 
         //GET MOD VALUE FROM STRING
-        public static int GetModValue(VehicleMod RM, string gvvRemo)
+        public static int GetModValue(VehicleMod mod, string modEntry)
         {
             // Expects "Name=value" for the given mod, so "Spoilers=3" with VehicleMod.Spoilers
             // gives 3. If the name differs, modValue stays empty and int.Parse throws a
             // FormatException.
-            string modParse = gvvRemo.Split(SPLIT_CHARS)[0];
+            string modName = modEntry.Split(SPLIT_CHARS)[0];
             string modValue = string.Empty;
-            if (modParse == Enum.GetName(typeof(VehicleMod), RM))
+            if (modName == Enum.GetName(typeof(VehicleMod), mod))
             {
-                modValue = gvvRemo.Split(SPLIT_CHARS)[1];
+                modValue = modEntry.Split(SPLIT_CHARS)[1];
             }
 
             return int.Parse(modValue);
@@ -818,9 +817,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     }
                                     else
                                     {
-                                        var dummyList = new List<GtaVirtualVehicle>();
-                                        dummyList.Add(tempGvv);
-                                        avatar.VirtualVehicles.Add(keyVal.Value.Zn, dummyList);
+                                        var zoneVehicles = new List<GtaVirtualVehicle>();
+                                        zoneVehicles.Add(tempGvv);
+                                        avatar.VirtualVehicles.Add(keyVal.Value.Zn, zoneVehicles);
                                     }
 
                                     if (MainScript.LOCATE_SAVED_VEHICLES) { RefreshBlips(); }
@@ -999,9 +998,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         }
                                         else
                                         {
-                                            var dummyList = new List<GtaVirtualVehicle>();
-                                            dummyList.Add(tempGvv);
-                                            ForMulti.VirtualVehicles.Add(keyVal.Value.Zn, dummyList);
+                                            var zoneVehicles = new List<GtaVirtualVehicle>();
+                                            zoneVehicles.Add(tempGvv);
+                                            ForMulti.VirtualVehicles.Add(keyVal.Value.Zn, zoneVehicles);
                                         }
 
                                         if (MainScript.LOCATE_SAVED_VEHICLES) { RefreshBlips(); }
@@ -1074,9 +1073,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
         public static void ShowBlip(GameAvatar gAvatar)
         {
             // Scale used for every static blip this method creates.
-            float modBlip = 0.85f;
-            var temp_list = gAvatar.VirtualVehiclesPerZoneAndID.Values;
-            foreach (var tempGvv in temp_list)
+            float blipScale = 0.85f;
+            foreach (var tempGvv in gAvatar.VirtualVehiclesPerZoneAndID.Values)
             {
                 // Names containing "TRAILER", in any case, take the trailer branch.
                 if (tempGvv.VehicleName.IndexOf("TRAILER", StringComparison.OrdinalIgnoreCase) < 0)
@@ -1084,7 +1082,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     Blip ModBlip = World.CreateBlip(new Vector3(tempGvv.PositionX, tempGvv.PositionY, tempGvv.PositionZ));
                     // Every blip goes into MOD_BLIPS so that RemoveAllBlips can clear it later.
                     MainScript.MOD_BLIPS.Add(ModBlip);
-                    ModBlip.Scale = modBlip;
+                    ModBlip.Scale = blipScale;
                     ModBlip.Name = tempGvv.VehicleName;
                     Function.Call(Hash.SET_BLIP_AS_FRIENDLY, ModBlip, true);
                     tempGvv.StaticBlip = ModBlip;
@@ -1164,7 +1162,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 else
                 {
                     Blip TrailerBlip = World.CreateBlip(new Vector3(tempGvv.PositionX, tempGvv.PositionY, tempGvv.PositionZ));
-                    TrailerBlip.Scale = modBlip;
+                    TrailerBlip.Scale = blipScale;
                     Function.Call(Hash.SET_BLIP_AS_FRIENDLY, TrailerBlip, true);
                     tempGvv.StaticBlip = TrailerBlip;
                     TrailerBlip.Sprite = GetSprite(tempGvv, TrailerBlip);
@@ -1353,7 +1351,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
             if (gav.ActiveVehicles.ContainsValue(ToUpdateVh))
             {
                 long ID = RetrieveID(ToUpdateVh, gav.ActiveVehicles);
-                GtaVirtualVehicle oldVeh = gav.VirtualVehiclesPerZoneAndID[ID];
+                GtaVirtualVehicle oldgvv = gav.VirtualVehiclesPerZoneAndID[ID];
 
                 // Both branches rebuild the record and keep its ID. Only the positions-on branch
                 // writes the record to disk.
@@ -1364,25 +1362,25 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     gvv = ToUpdateVh.ToGtaVirtualVehicle(ID);
                     gvv.TrailerID = TrailerID;
                     gvv.InRange = true;
-                    gvv.RelatedVehicle = oldVeh.RelatedVehicle;
+                    gvv.RelatedVehicle = oldgvv.RelatedVehicle;
                     gvv.InRelatedVehicle = false;
                     gvv.HasTrailer = hasTrailer;
                     gvv.Owner = gav.Name;
 
-                    //remove old gvv from gavatar with old ID
-                    gav.VirtualVehicles[oldVeh.SaveZone].Remove(oldVeh);
-                    gav.VirtualVehiclesPerZoneAndID.Remove(oldVeh.ID);
+                    //remove old gvv from gavatar
+                    gav.VirtualVehicles[oldgvv.SaveZone].Remove(oldgvv);
+                    gav.VirtualVehiclesPerZoneAndID.Remove(oldgvv.ID);
 
-                    //Add new gvv to gavatar with new ID
-                    var tempStr = World.GetZoneName(new Vector2(ToUpdateVh.Position.X, ToUpdateVh.Position.Y));
-                    if (!(gav.VirtualVehicles.ContainsKey(tempStr)))
+                    //Add new gvv to gavatar under its current zone
+                    var newZone = World.GetZoneName(new Vector2(ToUpdateVh.Position.X, ToUpdateVh.Position.Y));
+                    if (!(gav.VirtualVehicles.ContainsKey(newZone)))
                     {
-                        gav.VirtualVehicles.Add(tempStr, new List<GtaVirtualVehicle>());
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles.Add(newZone, new List<GtaVirtualVehicle>());
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
                     else
                     {
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
 
                     if (!gav.VirtualVehiclesPerZoneAndID.ContainsKey(gvv.ID))
@@ -1402,25 +1400,25 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     gvv = ToUpdateVh.ToGtaVirtualVehicle(ID);
                     gvv.TrailerID = TrailerID;
                     gvv.InRange = true;
-                    gvv.RelatedVehicle = oldVeh.RelatedVehicle;
+                    gvv.RelatedVehicle = oldgvv.RelatedVehicle;
                     gvv.InRelatedVehicle = false;
                     gvv.HasTrailer = hasTrailer;
                     gvv.Owner = gav.Name;
 
-                    //remove old gvv from gavatar with old ID
-                    gav.VirtualVehicles[oldVeh.SaveZone].Remove(oldVeh);
-                    gav.VirtualVehiclesPerZoneAndID.Remove(oldVeh.ID);
+                    //remove old gvv from gavatar
+                    gav.VirtualVehicles[oldgvv.SaveZone].Remove(oldgvv);
+                    gav.VirtualVehiclesPerZoneAndID.Remove(oldgvv.ID);
 
-                    //Add new gvv to gavatar with new ID
-                    var tempStr = World.GetZoneName(new Vector2(ToUpdateVh.Position.X, ToUpdateVh.Position.Y));
-                    if (!(gav.VirtualVehicles.ContainsKey(tempStr)))
+                    //Add new gvv to gavatar under its current zone
+                    var newZone = World.GetZoneName(new Vector2(ToUpdateVh.Position.X, ToUpdateVh.Position.Y));
+                    if (!(gav.VirtualVehicles.ContainsKey(newZone)))
                     {
-                        gav.VirtualVehicles.Add(tempStr, new List<GtaVirtualVehicle>());
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles.Add(newZone, new List<GtaVirtualVehicle>());
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
                     else
                     {
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
 
                     if (!gav.VirtualVehiclesPerZoneAndID.ContainsKey(gvv.ID))
@@ -1464,15 +1462,15 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     // again.
                     gav.VirtualVehiclesPerZoneAndID[oldgvv.ID] = gvv;
 
-                    var tempStr = World.GetZoneName(new Vector2(TrailerToUpdate.Position.X, TrailerToUpdate.Position.Y));
-                    if (!(gav.VirtualVehicles.ContainsKey(tempStr)))
+                    var newZone = World.GetZoneName(new Vector2(TrailerToUpdate.Position.X, TrailerToUpdate.Position.Y));
+                    if (!(gav.VirtualVehicles.ContainsKey(newZone)))
                     {
-                        gav.VirtualVehicles.Add(tempStr, new List<GtaVirtualVehicle>());
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles.Add(newZone, new List<GtaVirtualVehicle>());
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
                     else
                     {
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
                     
 
@@ -1492,15 +1490,15 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     gav.VirtualVehicles[oldgvv.SaveZone].Remove(oldgvv);
                     gav.VirtualVehiclesPerZoneAndID[oldgvv.ID] = gvv;
 
-                    var tempStr = World.GetZoneName(new Vector2(TrailerToUpdate.Position.X, TrailerToUpdate.Position.Y));
-                    if (!(gav.VirtualVehicles.ContainsKey(tempStr)))
+                    var newZone = World.GetZoneName(new Vector2(TrailerToUpdate.Position.X, TrailerToUpdate.Position.Y));
+                    if (!(gav.VirtualVehicles.ContainsKey(newZone)))
                     {
-                        gav.VirtualVehicles.Add(tempStr, new List<GtaVirtualVehicle>());
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles.Add(newZone, new List<GtaVirtualVehicle>());
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
                     else
                     {
-                        gav.VirtualVehicles[tempStr].Add(gvv);
+                        gav.VirtualVehicles[newZone].Add(gvv);
                     }
                 }
             }
@@ -1542,18 +1540,18 @@ namespace GTA5_VEHICLES_PERSISTENCE
         //FOR DUPLICATION CHECKING
         public static GtaVirtualVehicle GetGtaVirtualVehicleFromVehicle(GTA.Vehicle Vh, GameAvatar OwnerAvatar)
         {
-            var gvv = from kvp in OwnerAvatar.ActiveVehicles
-                      where kvp.Value == Vh
-                      from gvp in OwnerAvatar.VirtualVehiclesPerZoneAndID
-                      where gvp.Key == kvp.Key
-                      select gvp.Value;
+            var matchingGvvs = from kvp in OwnerAvatar.ActiveVehicles
+                               where kvp.Value == Vh
+                               from gvp in OwnerAvatar.VirtualVehiclesPerZoneAndID
+                               where gvp.Key == kvp.Key
+                               select gvp.Value;
 
-            if (!(gvv.Any()))
+            if (!(matchingGvvs.Any()))
             {
                 return null;
             }
 
-            return gvv.FirstOrDefault();
+            return matchingGvvs.FirstOrDefault();
         }
 
         //DUPLICATION CHECKING FOR TWO GTA VIRTUAL VEHICLES
@@ -1743,12 +1741,12 @@ namespace GTA5_VEHICLES_PERSISTENCE
         //PARKING HEADING
         public static float GetParkingHeading()
         {
-            var tmp = World.GetNextPositionOnSidewalk(Game.Player.Character.Position);
-            var tmp2 = World.GetNextPositionOnSidewalk(tmp);
+            var sidewalkPoint = World.GetNextPositionOnSidewalk(Game.Player.Character.Position);
+            var nextSidewalkPoint = World.GetNextPositionOnSidewalk(sidewalkPoint);
 
             // Takes the heading of the direction from one sidewalk point to the next and adds 88
             // degrees to get a parking heading.
-            return (tmp2 - tmp).ToHeading() + 88f;
+            return (nextSidewalkPoint - sidewalkPoint).ToHeading() + 88f;
         }
 
         //RESPAWN/RELOAD VEHICLE
@@ -1837,8 +1835,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     if (truckerAvatar != null)
                     {
                         //Retrieve GtaVirtualVehicle of Trucker
-                        var temp = truckerAvatar.VirtualVehiclesPerZoneAndID[gvv.TruckerID];
-                        var truckVeh = VehicleReload(temp);
+                        var truckerGvv = truckerAvatar.VirtualVehiclesPerZoneAndID[gvv.TruckerID];
+                        var truckVeh = VehicleReload(truckerGvv);
                         Function.Call(Hash.SET_VEHICLE_AS_NO_LONGER_NEEDED, truckVeh);
 
                         //attach trucker to trailer
@@ -1846,28 +1844,28 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                         //set paramaters of both trailer and trucker
                         gvv.AttachedTrailer = true;
-                        gvv.TruckerID = temp.ID;
-                        temp.InRange = true;
-                        temp.TrailerID = gvv.ID;
-                        temp.RelatedVehicle = truckVeh;
+                        gvv.TruckerID = truckerGvv.ID;
+                        truckerGvv.InRange = true;
+                        truckerGvv.TrailerID = gvv.ID;
+                        truckerGvv.RelatedVehicle = truckVeh;
 
                         //trucker processing
-                        if (!truckerAvatar.ActiveVehicles.ContainsKey(temp.ID))
+                        if (!truckerAvatar.ActiveVehicles.ContainsKey(truckerGvv.ID))
                         {
-                            truckerAvatar.ActiveVehicles.Add(temp.ID, truckVeh);
+                            truckerAvatar.ActiveVehicles.Add(truckerGvv.ID, truckVeh);
                         }
                         else
                         {
-                            truckerAvatar.ActiveVehicles[temp.ID] = truckVeh;
+                            truckerAvatar.ActiveVehicles[truckerGvv.ID] = truckVeh;
                         }
 
-                        if (!avatar.VirtualVehiclesPerZoneAndID.ContainsKey(temp.ID))
+                        if (!avatar.VirtualVehiclesPerZoneAndID.ContainsKey(truckerGvv.ID))
                         {
-                            avatar.VirtualVehiclesPerZoneAndID.Add(temp.ID, temp);
+                            avatar.VirtualVehiclesPerZoneAndID.Add(truckerGvv.ID, truckerGvv);
                         }
                         else
                         {
-                            avatar.VirtualVehiclesPerZoneAndID[temp.ID] = temp;
+                            avatar.VirtualVehiclesPerZoneAndID[truckerGvv.ID] = truckerGvv;
                         }
                     }
 
@@ -1951,12 +1949,12 @@ namespace GTA5_VEHICLES_PERSISTENCE
         public static void CheckDestruction(GameAvatar avatar)
         {
             // The values are copied because UnsaveVehicle changes ActiveVehicles during the loop.
-            var VhKList = avatar.ActiveVehicles.Values.ToList();
-            for (int i = 0; i < VhKList.Count; i++)
+            var activeVehicles = avatar.ActiveVehicles.Values.ToList();
+            for (int i = 0; i < activeVehicles.Count; i++)
             {
-                if (VhKList[i].DisplayName.Contains("TRAILER") && VhKList[i].IsDead)
+                if (activeVehicles[i].DisplayName.Contains("TRAILER") && activeVehicles[i].IsDead)
                 {
-                    UnsaveVehicle(VhKList[i], avatar, 0);
+                    UnsaveVehicle(activeVehicles[i], avatar, 0);
 
                     MainScript.OPERATION_INFORMER.VehicleOwner = avatar;
                     if (MainScript.ENABLE_DISPLAY_BIG_MESSAGES == 1)
@@ -1969,9 +1967,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     MainScript.VEHICLE_DESTROYED = true;
                 }
 
-                else if (Function.Call<float>(Hash.GET_VEHICLE_ENGINE_HEALTH, VhKList[i]) <= 0f)
+                else if (Function.Call<float>(Hash.GET_VEHICLE_ENGINE_HEALTH, activeVehicles[i]) <= 0f)
                 {
-                    UnsaveVehicle(VhKList[i], avatar, 0);
+                    UnsaveVehicle(activeVehicles[i], avatar, 0);
 
                     MainScript.OPERATION_INFORMER.VehicleOwner = avatar;
                     if (MainScript.ENABLE_DISPLAY_BIG_MESSAGES == 1)
@@ -1984,9 +1982,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     MainScript.VEHICLE_DESTROYED = true;
                 }
 
-                else if (VhKList[i].ClassType == VehicleClass.Helicopters && VhKList[i].IsDead)
+                else if (activeVehicles[i].ClassType == VehicleClass.Helicopters && activeVehicles[i].IsDead)
                 {
-                    UnsaveVehicle(VhKList[i], avatar, 0);
+                    UnsaveVehicle(activeVehicles[i], avatar, 0);
 
                     MainScript.OPERATION_INFORMER.VehicleOwner = avatar;
                     if (MainScript.ENABLE_DISPLAY_BIG_MESSAGES == 1)
@@ -1999,9 +1997,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     MainScript.VEHICLE_DESTROYED = true;
                 }
 
-                else if (VhKList[i].IsInWater && !VhKList[i].EngineRunning && (VhKList[i].ClassType != VehicleClass.Boats))
+                else if (activeVehicles[i].IsInWater && !activeVehicles[i].EngineRunning && (activeVehicles[i].ClassType != VehicleClass.Boats))
                 {
-                    UnsaveVehicle(VhKList[i], avatar, 0);
+                    UnsaveVehicle(activeVehicles[i], avatar, 0);
 
                     MainScript.OPERATION_INFORMER.VehicleOwner = avatar;
                     if (MainScript.ENABLE_DISPLAY_BIG_MESSAGES == 1)
