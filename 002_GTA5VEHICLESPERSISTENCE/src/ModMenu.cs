@@ -438,7 +438,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 {
 
 
-                    // notify is never set in the code shown, so this check is always true and the
+                    // notify is never set anywhere, so this check is always true and the
                     // error sound and notification play on every press while gamepad support is
                     // off.
                     if (!notify)
@@ -481,14 +481,13 @@ namespace GTA5_VEHICLES_PERSISTENCE
             // the later name wins. For example 65535 matches only "KeyCode = 65535".
             foreach (var key in KEYBOARDS_KEYS)
             {
-                string v = (string)key;
-                string[] arrVal = v.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
-                KeyValuePair<string, string> kv = new KeyValuePair<string, string>(arrVal[0], arrVal[1]);
-                if (int.Parse(kv.Value) == InputValue)
+                string entry = (string)key;
+                string[] arrVal = entry.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                if (int.Parse(arrVal[1]) == InputValue)
                 {
                     // IndexOf looks up the string itself, so identical repeated entries such as
                     // "Oem1 = 186" always resolve to the first copy.
-                    result = KEYBOARDS_KEYS.IndexOf(v);
+                    result = KEYBOARDS_KEYS.IndexOf(entry);
                 }
             }
 
@@ -1225,51 +1224,51 @@ namespace GTA5_VEHICLES_PERSISTENCE
             {
                 // The list index is converted back to the real key code, e.g. selecting "F5 = 116"
                 // binds Keys 116.
-                int val = GetUnderLyingKeyValue(newIndex);
-                MainScript.SAVE_VEHICLE_KEY = (Keys)val;
+                int keyCode = GetUnderLyingKeyValue(newIndex);
+                MainScript.SAVE_VEHICLE_KEY = (Keys)keyCode;
                 MainScript.SCRIPT_SETTINGS.SetValue("KEYS",
-                    "SAVE_VEHICLES", val);
+                    "SAVE_VEHICLES", keyCode);
             }
             #endregion
 
             #region Release Vehicle Key Changes
             if (listItem == KEYS_UNSAVE_VEHICLES)
             {
-                int val2 = GetUnderLyingKeyValue(newIndex);
-                MainScript.UNSAVE_VEHICLE_KEY = (Keys)val2;
+                int keyCode = GetUnderLyingKeyValue(newIndex);
+                MainScript.UNSAVE_VEHICLE_KEY = (Keys)keyCode;
                 MainScript.SCRIPT_SETTINGS.SetValue("KEYS",
-                    "RELEASE_VEHICLES", val2);
+                    "RELEASE_VEHICLES", keyCode);
             }
             #endregion
 
             #region Display Saved Vehicles on Minimap Changes
             if (listItem == KEYS_DISPLAY_SAVED_VEHICLES_ON_MINIMAP)
             {
-                int val3 = GetUnderLyingKeyValue(newIndex);
-                MainScript.DISPLAY_SAVED_VEHICLES_ON_MINIMAP_KEY = (Keys)val3;
+                int keyCode = GetUnderLyingKeyValue(newIndex);
+                MainScript.DISPLAY_SAVED_VEHICLES_ON_MINIMAP_KEY = (Keys)keyCode;
                 MainScript.SCRIPT_SETTINGS.SetValue("KEYS",
-                    "DISPLAY_SAVED_VEHICLES_ON_MINIMAP", val3);
+                    "DISPLAY_SAVED_VEHICLES_ON_MINIMAP", keyCode);
             }
             #endregion
             #region Display Main Menu Command Changes
             if (listItem == KEYS_DISPLAY_MAIN_MENU)
             {
-                int val4 = GetUnderLyingKeyValue(newIndex);
+                int keyCode = GetUnderLyingKeyValue(newIndex);
                 // The new menu key takes effect at once, for both the keyboard toggle and the
                 // gamepad shortcut, which replays this key.
-                MainScript.DISPLAY_MAIN_MENU_KEY = (Keys)val4;
+                MainScript.DISPLAY_MAIN_MENU_KEY = (Keys)keyCode;
                 MainScript.SCRIPT_SETTINGS.SetValue("KEYS",
-                    "DISPLAY_MAIN_MENU", val4);
+                    "DISPLAY_MAIN_MENU", keyCode);
             }
             #endregion
 
             #region Show Saved Vehicle Details Screen
             if (listItem == KEYS_SHOW_SAVED_VEHICLE_DETAILS)
             {
-                int val5 = GetUnderLyingKeyValue(newIndex);
-                MainScript.SHOW_SAVED_VEHICLE_DETAILS_KEY = (Keys)val5;
+                int keyCode = GetUnderLyingKeyValue(newIndex);
+                MainScript.SHOW_SAVED_VEHICLE_DETAILS_KEY = (Keys)keyCode;
                 MainScript.SCRIPT_SETTINGS.SetValue("KEYS",
-                    "SHOW_SAVED_VEHICLE_DETAILS", val5);
+                    "SHOW_SAVED_VEHICLE_DETAILS", keyCode);
             }
             #endregion
 
