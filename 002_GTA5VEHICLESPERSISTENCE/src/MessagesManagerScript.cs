@@ -258,12 +258,12 @@ namespace GTA5_VEHICLES_PERSISTENCE
                   // In single-character mode the count comes from SCRIPT_HEART, looked up by the
                   // active avatar's upper-cased name and not by VehicleOwner. The dictionary must
                   // hold that key or the indexer throws.
-                  GameAvatar shClone = MainScript.SCRIPT_HEART[MainScript.ACTIVE_AVATAR.Name.ToUpper()];
+                  GameAvatar activeAvatar = MainScript.SCRIPT_HEART[MainScript.ACTIVE_AVATAR.Name.ToUpper()];
                   Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "LOSER", "HUD_AWARDS", 1);
                   // A native called by raw hash, with a sound-set style argument. It is kept next
                   // to the frontend sound so both always fire together.
                   Function.Call((Hash)0xB138AAB8A70D3C69, "GENERIC_FAILED");
-                  MessageInstance.ShowColoredShard("VEHICLE DESTROYED", string.Format("TOTAL NUMBER OF SAVED VEHICLES NOW {0}", shClone.VirtualVehiclesPerZoneAndID.Count.ToString()), HudColor.HUD_COLOUR_REDDARK, HudColor.HUD_COLOUR_RED, 5000);
+                  MessageInstance.ShowColoredShard("VEHICLE DESTROYED", string.Format("TOTAL NUMBER OF SAVED VEHICLES NOW {0}", activeAvatar.VirtualVehiclesPerZoneAndID.Count.ToString()), HudColor.HUD_COLOUR_REDDARK, HudColor.HUD_COLOUR_RED, 5000);
                   MainScript.OPERATION_INFORMER.VehicleHasBeenDestroyed = false;
                }
                else

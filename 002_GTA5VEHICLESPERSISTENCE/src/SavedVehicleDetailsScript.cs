@@ -9,8 +9,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
 {
     /// <summary>
     /// This script draws the sliding details panel each tick while the player sits in a saved
-    /// vehicle and hides it after a timeout or on a key toggle. _JustEntered set to true means
-    /// hidden.
+    /// vehicle and hides it after a timeout or on a key toggle.
     /// </summary>
     internal class SavedVehicleDetailsScript : Script
     {
@@ -53,7 +52,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
             Tick += OnScreenDisplayScript_Tick;
             KeyUp += OnScreenDisplayScript_KeyUp;
 
-            _JustEntered = true;
+            _panelHidden = true;
             // 651 is the starting height before the panel slides up. The same value is restored
             // each time the panel is rearmed.
             _posHeight = 651;
@@ -65,9 +64,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
         {
             if (e.KeyCode == MainScript.SHOW_SAVED_VEHICLE_DETAILS_KEY)
             {
-                // Flipping _JustEntered shows or hides the panel. Resetting the countdown gives a
+                // Flipping _panelHidden shows or hides the panel. Resetting the countdown gives a
                 // panel that has just been shown a fresh 300 ticks before it hides itself.
-                _JustEntered = !_JustEntered;
+                _panelHidden = !_panelHidden;
                 _removeDetailsPanelCountDown = 0;
             }
         }
@@ -92,14 +91,14 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 {
                     // With auto-hide at start-up off, the panel is forced visible on every tick
                     // and the countdown is held at zero, so it never reaches the hide threshold.
-                    _JustEntered = false;
+                    _panelHidden = false;
                     _removeDetailsPanelCountDown = 0;
                 }
 
             }
         }
 
-        private bool _JustEntered;
+        private bool _panelHidden;
         private bool _readyToRemove;
 
 
@@ -116,7 +115,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
             {
                 if (Game.Player.Character.IsInVehicle() && MainScript.ACTIVE_AVATAR.ActiveVehicles.ContainsValue(Game.Player.Character.CurrentVehicle))
                 {
-                    if (_JustEntered == false)
+                    if (_panelHidden == false)
                     {
                         // The panel slides upward one pixel per drawn tick, from 651 and stopping
                         // at 599, which takes 52 ticks. The equality test depends on _posHeight
@@ -147,8 +146,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                         // HeightAboveGround is formatted with "000.0 ft", so for example 12.34
                         // reads "012.3 ft". It is only made visible in a flying vehicle.
-                        var altTxt = Game.Player.Character.CurrentVehicle.HeightAboveGround;
-                        var altValue = new UIText(altTxt.ToString("000.0 ft"), new Point(110, 25), 0.2f, Game.Player.Character.IsInFlyingVehicle ? Color.Cyan : Color.Transparent);
+                        var altitude = Game.Player.Character.CurrentVehicle.HeightAboveGround;
+                        var altValue = new UIText(altitude.ToString("000.0 ft"), new Point(110, 25), 0.2f, Game.Player.Character.IsInFlyingVehicle ? Color.Cyan : Color.Transparent);
                         title.Items.Add(altValue);
 
                         var bpt = new UIText("BulletProof Tyre", new Point(35, 45), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
@@ -160,10 +159,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         var bpt_value = new UIText(_bpt_value, new Point(150, 45), 0.25f, _bpt_value == "YES" ? Color.Lime : Color.Red, GTA.Font.Monospace, true, false, true);
 
 
-                        var bbc = new UIText("Invincible", new Point(23, 55), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
+                        var ivc = new UIText("Invincible", new Point(23, 55), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
                         _ivc_value = Game.Player.Character.CurrentVehicle.IsInvincible ? "YES" : "NO";
 
-                        var bbcv = new UIText(_ivc_value, new Point(150, 55), 0.25f, _ivc_value == "YES" ? Color.Lime : Color.Red, GTA.Font.Monospace, true, false, true);
+                        var ivc_value = new UIText(_ivc_value, new Point(150, 55), 0.25f, _ivc_value == "YES" ? Color.Lime : Color.Red, GTA.Font.Monospace, true, false, true);
 
                         var frt = new UIText("Radio Station Name", new Point(39, 95), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
 
@@ -223,8 +222,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         _osdContainer.Items.Add(txt);
                         _osdContainer.Items.Add(bpt);
                         _osdContainer.Items.Add(bpt_value);
-                        _osdContainer.Items.Add(bbc);
-                        _osdContainer.Items.Add(bbcv);
+                        _osdContainer.Items.Add(ivc);
+                        _osdContainer.Items.Add(ivc_value);
 
 
                         _osdContainer.Draw();
@@ -234,8 +233,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                         _removeDetailsPanelCountDown++;
 
                         // _posHeight starts at 651 and drops by one per drawn tick, so it reaches
-                        // 609 on the 42nd drawn tick. _readyToRemove is never cleared in the shown
-                        // code, so once set it stays set for later entries.
+                        // 609 on the 42nd drawn tick. _readyToRemove is never cleared anywhere,
+                        // so once set it stays set for later entries.
                         if (_posHeight == 609)
                         {
                             _readyToRemove = true;
@@ -243,11 +242,11 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                         // The panel hides only when both conditions hold: it has slid past 609,
                         // and at least 300 ticks (5 * 60) have been counted since the last reset.
-                        // After that, _JustEntered stays true until the key toggles it again or
+                        // After that, _panelHidden stays true until the key toggles it again or
                         // the player leaves the vehicle.
                         if (_readyToRemove && _removeDetailsPanelCountDown >= 5 * 60)
                         {
-                            _JustEntered = true;
+                            _panelHidden = true;
                         }
                     }
                 }
@@ -258,13 +257,13 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     // until the key is pressed.
                     if (MainScript.SHOW_SAVED_VEHICLE_DETAILS_WINDOW_WHEN_ENTERING_SAVED_VEHICLE == 1)
                     {
-                        _JustEntered = false;
+                        _panelHidden = false;
                         _posHeight = 651;
                         _removeDetailsPanelCountDown = 0;
                     }
                     else
                     {
-                        _JustEntered = true;
+                        _panelHidden = true;
                     }
                 }
             }
@@ -288,7 +287,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                     if (IN_A_P_V_VEHICLE)
                     {
-                        if (_JustEntered == false)
+                        if (_panelHidden == false)
                         {
                             if (_posHeight != 599)
                             {
@@ -309,8 +308,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             var showAltIfFlyingVehicle = new UIText("Alt : ", new Point(90, 25), 0.2f, Game.Player.Character.IsInFlyingVehicle ? Color.White : Color.Transparent);
                             title.Items.Add(showAltIfFlyingVehicle);
 
-                            var altTxt = Game.Player.Character.CurrentVehicle.HeightAboveGround;
-                            var altValue = new UIText(altTxt.ToString("000.0 ft"), new Point(110, 25), 0.2f, Game.Player.Character.IsInFlyingVehicle ? Color.Cyan : Color.Transparent);
+                            var altitude = Game.Player.Character.CurrentVehicle.HeightAboveGround;
+                            var altValue = new UIText(altitude.ToString("000.0 ft"), new Point(110, 25), 0.2f, Game.Player.Character.IsInFlyingVehicle ? Color.Cyan : Color.Transparent);
                             title.Items.Add(altValue);
 
                             var bpt = new UIText("BulletProof Tyre", new Point(35, 45), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
@@ -320,10 +319,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             var bpt_value = new UIText(_bpt_value, new Point(150, 45), 0.25f, _bpt_value == "YES" ? Color.Lime : Color.Red, GTA.Font.Monospace, true, false, true);
 
 
-                            var bbc = new UIText("Invincible", new Point(23, 55), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
+                            var ivc = new UIText("Invincible", new Point(23, 55), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
                             _ivc_value = Game.Player.Character.CurrentVehicle.IsInvincible ? "YES" : "NO";
 
-                            var bbcv = new UIText(_ivc_value, new Point(150, 55), 0.25f, _ivc_value == "YES" ? Color.Lime : Color.Red, GTA.Font.Monospace, true, false, true);
+                            var ivc_value = new UIText(_ivc_value, new Point(150, 55), 0.25f, _ivc_value == "YES" ? Color.Lime : Color.Red, GTA.Font.Monospace, true, false, true);
 
                             var frt = new UIText("Radio Station Name", new Point(39, 95), 0.25f, Color.White, GTA.Font.Monospace, true, false, true);
 
@@ -378,8 +377,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             _osdContainer.Items.Add(txt);
                             _osdContainer.Items.Add(bpt);
                             _osdContainer.Items.Add(bpt_value);
-                            _osdContainer.Items.Add(bbc);
-                            _osdContainer.Items.Add(bbcv);
+                            _osdContainer.Items.Add(ivc);
+                            _osdContainer.Items.Add(ivc_value);
 
 
                             _osdContainer.Draw();
@@ -393,7 +392,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
 
                             if (_readyToRemove && _removeDetailsPanelCountDown >= 5 * 60)
                             {
-                                _JustEntered = true;
+                                _panelHidden = true;
                             }
                         }
                     }
@@ -401,7 +400,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                     {
                         // Being in a vehicle that no avatar has saved rearms the panel the same
                         // way as leaving the vehicle does.
-                        _JustEntered = false;
+                        _panelHidden = false;
                         _posHeight = 651;
                         _removeDetailsPanelCountDown = 0;
                         IN_A_P_V_VEHICLE = false;
@@ -411,14 +410,14 @@ namespace GTA5_VEHICLES_PERSISTENCE
                 {
                     if (MainScript.SHOW_SAVED_VEHICLE_DETAILS_WINDOW_WHEN_ENTERING_SAVED_VEHICLE == 1)
                     {
-                        _JustEntered = false;
+                        _panelHidden = false;
                         _posHeight = 651;
                         _removeDetailsPanelCountDown = 0;
                         IN_A_P_V_VEHICLE = false;
                     }
                     else
                     {
-                        _JustEntered = true;
+                        _panelHidden = true;
                     }
                 }
 
