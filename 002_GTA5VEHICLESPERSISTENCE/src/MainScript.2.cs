@@ -481,9 +481,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         // The trailer is saved for ACTIVE_AVATAR, and the ID it
                                         // returns is written back into the truck owner's record
                                         // below.
-                                        Int64 trailerOwnerID = HelperMethodsRep.SaveAttachedTrailer(trailer, ACTIVE_AVATAR, vehID);
+                                        Int64 trailerID = HelperMethodsRep.SaveAttachedTrailer(trailer, ACTIVE_AVATAR, vehID);
                                         //The trailer basically overwrites vehOwner's ID, gotta update save trailer fo vehOwner
-                                        HelperMethodsRep.UpdateExitedSavedCar(vehicleOwner, Game.Player.Character.CurrentVehicle, trailerOwnerID, true);
+                                        HelperMethodsRep.UpdateExitedSavedCar(vehicleOwner, Game.Player.Character.CurrentVehicle, trailerID, true);
 
                                         // Both owners are set, because truck and trailer may
                                         // belong to different characters.
@@ -673,9 +673,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     {
                                         //Unsave Truck And Unsave Trailer
                                         //Find the trailer id
-                                        GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, ACTIVE_AVATAR);
+                                        GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, ACTIVE_AVATAR);
                                         //Unsave The Trailer -> Build Dependancy
-                                        HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, ACTIVE_AVATAR), id, ACTIVE_AVATAR);
+                                        HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, ACTIVE_AVATAR), trailerGvv, ACTIVE_AVATAR);
                                         //Unsave The Vehicle
                                         HelperMethodsRep.UnsaveVehicle(Game.Player.Character.CurrentVehicle, ACTIVE_AVATAR, 0);
 
@@ -765,9 +765,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     {
                                         //Unsave Truck And Unsave Trailer
                                         //Find the trailer id
-                                        GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, ACTIVE_AVATAR);
+                                        GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, ACTIVE_AVATAR);
                                         //Unsave The Trailer -> Build Dependancy
-                                        HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, ACTIVE_AVATAR), id, ACTIVE_AVATAR);
+                                        HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, ACTIVE_AVATAR), trailerGvv, ACTIVE_AVATAR);
 
                                         // Only the trailer is released here, so IN_SAVED_VEHICLE
                                         // keeps its value.
@@ -801,11 +801,11 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             }
                         }
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
                         // Exceptions are logged and dropped, so a partial release stays in
                         // whatever state it reached.
-                        Logger.Log(e1);
+                        Logger.Log(ex);
                     }
                 }
 
@@ -900,9 +900,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         {
                                             //Unsave Truck And Unsave Trailer
                                             //Find the trailer id
-                                            GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
+                                            GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
                                             //Unsave The Trailer -> Build Dependancy
-                                            HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner), id, trailerOwner);
+                                            HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner), trailerGvv, trailerOwner);
                                             //Unsave The Vehicle
                                             HelperMethodsRep.UnsaveVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner, 0);
 
@@ -940,9 +940,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         else
                                         {
                                             //Find the trailer id
-                                            GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
+                                            GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
                                             //Unsave The Attached Trailer And Keep The Truck
-                                            HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner), id, trailerOwner);
+                                            HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner), trailerGvv, trailerOwner);
 
                                             if (ENABLE_DISPLAY_BIG_MESSAGES == 1)
                                             {
@@ -983,9 +983,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         {
                                             //Unsave Truck And Unsave Trailer
                                             //Find the trailer id
-                                            GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
+                                            GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
                                             //Unsave The Vehicle
-                                            HelperMethodsRep.UnsaveVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner, id.ID);
+                                            HelperMethodsRep.UnsaveVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner, trailerGvv.ID);
 
                                             if (ENABLE_DISPLAY_BIG_MESSAGES == 1)
                                             {
@@ -1055,9 +1055,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         else
                                         {
                                             //Find the trailer id
-                                            GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
+                                            GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
                                             //Unsave The Attached Trailer And Keep Truck
-                                            HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner), id, trailerOwner);
+                                            HelperMethodsRep.UnsaveAttachedTrailer(HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(Game.Player.Character.CurrentVehicle, vehicleOwner), trailerGvv, trailerOwner);
 
                                             if (ENABLE_DISPLAY_BIG_MESSAGES == 1)
                                             {
@@ -1162,9 +1162,9 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         {
                                             //Unsave Attached Trailer - No Vehicle Exists
                                             //Find the trailer id
-                                            GtaVirtualVehicle id = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
+                                            GtaVirtualVehicle trailerGvv = HelperMethodsRep.GetGtaVirtualVehicleFromVehicle(trailer, trailerOwner);
                                             //Unsave The Trailer -> Build Dependancy
-                                            HelperMethodsRep.UnsaveAttachedTrailer(null, id, trailerOwner);
+                                            HelperMethodsRep.UnsaveAttachedTrailer(null, trailerGvv, trailerOwner);
 
                                             if (ENABLE_DISPLAY_BIG_MESSAGES == 1)
                                             {

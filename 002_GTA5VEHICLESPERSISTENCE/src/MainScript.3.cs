@@ -388,11 +388,11 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     }
                                     else
                                     {
-                                        var truckd = from kvp in ACTIVE_AVATAR.ActiveVehicles
-                                                     from gvp in ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID
-                                                     where kvp.Value == (Game.Player.Character.CurrentVehicle)
-                                                     where gvp.Key == kvp.Key
-                                                     select gvp.Value;
+                                        var trucker = from kvp in ACTIVE_AVATAR.ActiveVehicles
+                                                      from gvp in ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID
+                                                      where kvp.Value == (Game.Player.Character.CurrentVehicle)
+                                                      where gvp.Key == kvp.Key
+                                                      select gvp.Value;
 
 
                                         // A trailer that is not saved is wrapped in a temporary
@@ -400,12 +400,12 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         // the switch. ID 0 is never a key in
                                         // VirtualVehiclesPerZoneAndID, so later the ContainsKey
                                         // checks on the trailer ID fail for it.
-                                        var trailerd = VehicleExtensions.ToGtaVirtualVehicle(TrailerVehicle, 0);
-                                        var oTruckerGVV = truckd.First();
+                                        var unsavedTrailer = VehicleExtensions.ToGtaVirtualVehicle(TrailerVehicle, 0);
+                                        var oTruckerGVV = trucker.First();
 
                                         if (!SWITCH_BOX.ContainsKey(ACTIVE_AVATAR.Name))
                                         {
-                                            SWITCH_BOX.Add(ACTIVE_AVATAR.Name, new KeyValuePair<GtaVirtualVehicle, GtaVirtualVehicle>(oTruckerGVV, trailerd));
+                                            SWITCH_BOX.Add(ACTIVE_AVATAR.Name, new KeyValuePair<GtaVirtualVehicle, GtaVirtualVehicle>(oTruckerGVV, unsavedTrailer));
                                         }
                                     }
                                 }
@@ -537,7 +537,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 // the trailer spawn and attach, and the truck is
                                                 // unlocked in between. Each trailer restore branch
                                                 // keeps this unlock, spawn, attach, relock order.
-                                                var OslRegister = Game.Player.Character.CurrentVehicle.LockStatus;
+                                                var savedLockStatus = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
                                                 Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
                                                 regoVirTrail.PositionX = behindTruck.X;
@@ -546,13 +546,13 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
-                                                Vehicle regoTrailler = HelperMethodsRep.VehicleReload(regoVirTrail);
+                                                Vehicle regoTrail = HelperMethodsRep.VehicleReload(regoVirTrail);
                                                 // Third argument 2.0f is the attach radius passed to
                                                 // ATTACH_VEHICLE_TO_TRAILER. The sidewalk respawn
                                                 // further down passes 5f.
-                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrailler, 2.0f);
-                                                Game.Player.Character.CurrentVehicle.LockStatus = OslRegister;
-                                                regoVirTrail.RelatedVehicle = regoTrailler;
+                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrail, 2.0f);
+                                                Game.Player.Character.CurrentVehicle.LockStatus = savedLockStatus;
+                                                regoVirTrail.RelatedVehicle = regoTrail;
                                                 ACTIVE_AVATAR.ActiveVehicles[regoVirTruck.ID] = Game.Player.Character.CurrentVehicle;
                                                 ACTIVE_AVATAR.LastUsedSaveVehicleID = regoVirTruck.ID;
                                                 ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTruck.ID] = regoVirTruck;
@@ -560,7 +560,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 // a ContainsKey check on its SaveZone. If that zone
                                                 // list is missing, this throws KeyNotFoundException.
                                                 ACTIVE_AVATAR.VirtualVehicles[regoVirTruck.SaveZone].Remove(regoVirTruck);
-                                                ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrailler;
+                                                ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrail;
                                                 ACTIVE_AVATAR.LastUsedTrailerID = regoVirTrail.ID;
                                                 ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
                                                 if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
@@ -585,17 +585,17 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                     ACTIVE_AVATAR.VirtualVehicles[regoVirTruck.SaveZone].Remove(regoVirTruck);
                                                 }
 
-                                                var OslCitizen = Game.Player.Character.CurrentVehicle.LockStatus;
+                                                var savedLockStatus = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
                                                 Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
                                                 regoVirTrail.PositionX = behindTruck.X;
                                                 regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
-                                                Vehicle regoTralCit = HelperMethodsRep.VehicleReload(regoVirTrail);
-                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTralCit, 2.0f);
-                                                Game.Player.Character.CurrentVehicle.LockStatus = OslCitizen;
-                                                regoVirTrail.RelatedVehicle = regoTralCit;
+                                                Vehicle regoTrail = HelperMethodsRep.VehicleReload(regoVirTrail);
+                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrail, 2.0f);
+                                                Game.Player.Character.CurrentVehicle.LockStatus = savedLockStatus;
+                                                regoVirTrail.RelatedVehicle = regoTrail;
                                                 ATTACHED_TO_TRAILER = true;
                                                 DO_IT_ONCE = false;
                                             }
@@ -609,28 +609,28 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             // trailer's position.
                                             if (ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID.ContainsKey(regoVirTrail.ID))
                                             {
-                                                var OslPrimrose = Game.Player.Character.CurrentVehicle.LockStatus;
+                                                var savedLockStatus = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
                                                 Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
                                                 regoVirTrail.PositionX = behindTruck.X;
                                                 regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
-                                                Vehicle regoTralPri = HelperMethodsRep.VehicleReload(regoVirTrail);
-                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTralPri, 2.0f);
-                                                Game.Player.Character.CurrentVehicle.LockStatus = OslPrimrose;
+                                                Vehicle regoTrail = HelperMethodsRep.VehicleReload(regoVirTrail);
+                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrail, 2.0f);
+                                                Game.Player.Character.CurrentVehicle.LockStatus = savedLockStatus;
                                                 // Add is used when the key is missing and the
                                                 // indexer when it exists. Calling Add on a key that
                                                 // already exists would throw.
                                                 if (!ACTIVE_AVATAR.ActiveVehicles.ContainsKey(regoVirTrail.ID))
                                                 {
-                                                    ACTIVE_AVATAR.ActiveVehicles.Add(regoVirTrail.ID, regoTralPri);
+                                                    ACTIVE_AVATAR.ActiveVehicles.Add(regoVirTrail.ID, regoTrail);
                                                 }
                                                 else
                                                 {
-                                                    ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTralPri;
+                                                    ACTIVE_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrail;
                                                 }
-                                                regoVirTrail.RelatedVehicle = regoTralPri;
+                                                regoVirTrail.RelatedVehicle = regoTrail;
                                                 regoVirTrail.InRange = true;
                                                 ACTIVE_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
                                                 if (ACTIVE_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
@@ -846,18 +846,18 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                     }
                                     else
                                     {
-                                        var truckd = from kvp in VEHICLE_OWNER_AVATAR.ActiveVehicles
-                                                     from gvp in VEHICLE_OWNER_AVATAR.VirtualVehiclesPerZoneAndID
-                                                     where kvp.Value == (Game.Player.Character.CurrentVehicle)
-                                                     where gvp.Key == kvp.Key
-                                                     select gvp.Value;
+                                        var trucker = from kvp in VEHICLE_OWNER_AVATAR.ActiveVehicles
+                                                      from gvp in VEHICLE_OWNER_AVATAR.VirtualVehiclesPerZoneAndID
+                                                      where kvp.Value == (Game.Player.Character.CurrentVehicle)
+                                                      where gvp.Key == kvp.Key
+                                                      select gvp.Value;
 
-                                        var trailerd = VehicleExtensions.ToGtaVirtualVehicle(TrailerVehicle, 0);
-                                        var oTruckerGVV = truckd.First();
+                                        var unsavedTrailer = VehicleExtensions.ToGtaVirtualVehicle(TrailerVehicle, 0);
+                                        var oTruckerGVV = trucker.First();
 
                                         if (!SWITCH_BOX.ContainsKey(ACTIVE_AVATAR.Name))
                                         {
-                                            SWITCH_BOX.Add(ACTIVE_AVATAR.Name, new KeyValuePair<GtaVirtualVehicle, GtaVirtualVehicle>(oTruckerGVV, trailerd));
+                                            SWITCH_BOX.Add(ACTIVE_AVATAR.Name, new KeyValuePair<GtaVirtualVehicle, GtaVirtualVehicle>(oTruckerGVV, unsavedTrailer));
                                         }
                                     }
                                 }
@@ -966,23 +966,23 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                             if (TRAILER_OWNER_AVATAR != null)
                                             {
                                                 regoVirTruck.RelatedVehicle = Game.Player.Character.CurrentVehicle;
-                                                var OslSnail = Game.Player.Character.CurrentVehicle.LockStatus;
+                                                var savedLockStatus = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
                                                 Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
                                                 regoVirTrail.PositionX = behindTruck.X;
                                                 regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
-                                                Vehicle regoTrailler = HelperMethodsRep.VehicleReload(regoVirTrail);
-                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrailler, 2.0f);
+                                                Vehicle regoTrail = HelperMethodsRep.VehicleReload(regoVirTrail);
+                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrail, 2.0f);
                                                 regoVirTrail.InRange = true;
-                                                regoVirTrail.RelatedVehicle = regoTrailler;
-                                                Game.Player.Character.CurrentVehicle.LockStatus = OslSnail;
+                                                regoVirTrail.RelatedVehicle = regoTrail;
+                                                Game.Player.Character.CurrentVehicle.LockStatus = savedLockStatus;
                                                 VEHICLE_OWNER_AVATAR.ActiveVehicles[regoVirTruck.ID] = Game.Player.Character.CurrentVehicle;
                                                 VEHICLE_OWNER_AVATAR.LastUsedSaveVehicleID = regoVirTruck.ID;
                                                 VEHICLE_OWNER_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTruck.ID] = regoVirTruck;
                                                 VEHICLE_OWNER_AVATAR.VirtualVehicles[regoVirTruck.SaveZone].Remove(regoVirTruck);
-                                                TRAILER_OWNER_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrailler;
+                                                TRAILER_OWNER_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrail;
                                                 TRAILER_OWNER_AVATAR.LastUsedTrailerID = regoVirTrail.ID;
                                                 TRAILER_OWNER_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
                                                 if (TRAILER_OWNER_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
@@ -1003,18 +1003,18 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                                 {
                                                     VEHICLE_OWNER_AVATAR.VirtualVehicles[regoVirTruck.SaveZone].Remove(regoVirTruck);
                                                 }
-                                                var OslRare = Game.Player.Character.CurrentVehicle.LockStatus;
+                                                var savedLockStatus = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
                                                 Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
                                                 regoVirTrail.PositionX = behindTruck.X;
                                                 regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
-                                                Vehicle regoTrailReq = HelperMethodsRep.VehicleReload(regoVirTrail);
-                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrailReq, 2.0f);
+                                                Vehicle regoTrail = HelperMethodsRep.VehicleReload(regoVirTrail);
+                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrail, 2.0f);
                                                 regoVirTrail.InRange = true;
-                                                regoVirTrail.RelatedVehicle = regoTrailReq;
-                                                Game.Player.Character.CurrentVehicle.LockStatus = OslRare;
+                                                regoVirTrail.RelatedVehicle = regoTrail;
+                                                Game.Player.Character.CurrentVehicle.LockStatus = savedLockStatus;
                                                 ATTACHED_TO_TRAILER = true;
                                                 DO_IT_ONCE = false;
                                             }
@@ -1023,25 +1023,25 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                         {
                                             if (TRAILER_OWNER_AVATAR != null)
                                             {
-                                                var OslNew = Game.Player.Character.CurrentVehicle.LockStatus;
+                                                var savedLockStatus = Game.Player.Character.CurrentVehicle.LockStatus;
                                                 Game.Player.Character.CurrentVehicle.LockStatus = VehicleLockStatus.Unlocked;
                                                 Vector3 behindTruck = Function.Call<Vector3>(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, Game.Player.Character.CurrentVehicle, 0.00f, -3.00f, 0.00f);
                                                 regoVirTrail.PositionX = behindTruck.X;
                                                 regoVirTrail.PositionY = behindTruck.Y;
                                                 regoVirTrail.PositionZ = Game.Player.Character.CurrentVehicle.Position.Z;
                                                 regoVirTrail.Heading = Game.Player.Character.CurrentVehicle.Heading;
-                                                Vehicle regoTraileNew = HelperMethodsRep.VehicleReload(regoVirTrail);
-                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTraileNew, 2.0f);
-                                                Game.Player.Character.CurrentVehicle.LockStatus = OslNew;
+                                                Vehicle regoTrail = HelperMethodsRep.VehicleReload(regoVirTrail);
+                                                Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, Game.Player.Character.CurrentVehicle, regoTrail, 2.0f);
+                                                Game.Player.Character.CurrentVehicle.LockStatus = savedLockStatus;
                                                 if (!TRAILER_OWNER_AVATAR.ActiveVehicles.ContainsKey(regoVirTrail.ID))
                                                 {
-                                                    TRAILER_OWNER_AVATAR.ActiveVehicles.Add(regoVirTrail.ID, regoTraileNew);
+                                                    TRAILER_OWNER_AVATAR.ActiveVehicles.Add(regoVirTrail.ID, regoTrail);
                                                 }
                                                 else
                                                 {
-                                                    TRAILER_OWNER_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTraileNew;
+                                                    TRAILER_OWNER_AVATAR.ActiveVehicles[regoVirTrail.ID] = regoTrail;
                                                 }
-                                                regoVirTrail.RelatedVehicle = regoTraileNew;
+                                                regoVirTrail.RelatedVehicle = regoTrail;
                                                 regoVirTrail.InRange = true;
                                                 TRAILER_OWNER_AVATAR.VirtualVehiclesPerZoneAndID[regoVirTrail.ID] = regoVirTrail;
                                                 if (TRAILER_OWNER_AVATAR.VirtualVehicles.ContainsKey(regoVirTrail.SaveZone))
@@ -1464,10 +1464,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                                 // both a saved truck and a saved trailer are recorded.
                                 if (LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID != 0 && LAST_AVATAR_WHOS_SAVED_TRAILER_WAS_USED.LastUsedTrailerID != 0)
                                 {
-                                    var exited_saved_car_lock = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
-                                    if (exited_saved_car_lock.Any())
+                                    var exited_saved_car_entry = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
+                                    if (exited_saved_car_entry.Any())
                                     {
-                                        exited_saved_car_lock.First().Value.InRelatedVehicle = false;
+                                        exited_saved_car_entry.First().Value.InRelatedVehicle = false;
                                     }
                                     // UpdateExitedSavedCar's return value is passed to
                                     // UpdateSavedTrailer as its last argument, together with true.
@@ -1495,10 +1495,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             {
                                 if (LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID != 0)
                                 {
-                                    var exited_saved_car_lock = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
+                                    var exited_saved_car_entry = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
                                     // First() throws if the last-used ID has no record. Other exit
                                     // paths check with Any() first.
-                                    exited_saved_car_lock.First().Value.InRelatedVehicle = false;
+                                    exited_saved_car_entry.First().Value.InRelatedVehicle = false;
                                 }
                                 if (!Function.Call<bool>(Hash.IS_PLAYER_SWITCH_IN_PROGRESS))
                                 {
@@ -1772,10 +1772,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             // query on the next line runs on a null avatar.
                             if (LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED?.LastUsedSaveVehicleID != 0)
                             {
-                                var exited_saved_car_lock = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
-                                if (exited_saved_car_lock.Any())
+                                var exited_saved_car_entry = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
+                                if (exited_saved_car_entry.Any())
                                 {
-                                    exited_saved_car_lock.First().Value.InRelatedVehicle = false;
+                                    exited_saved_car_entry.First().Value.InRelatedVehicle = false;
                                 }
                             }
                             if (Game.Player.Character.LastVehicle != null && Game.Player.Character.LastVehicle.ClassType != VehicleClass.Helicopters && Game.Player.Character.LastVehicle.ClassType != VehicleClass.Planes)
@@ -1825,10 +1825,10 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             {
                                 if (LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID != 0 && LAST_AVATAR_WHOS_SAVED_TRAILER_WAS_USED.LastUsedTrailerID != 0)
                                 {
-                                    var exited_saved_car_lock = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
-                                    if (exited_saved_car_lock.Any())
+                                    var exited_saved_car_entry = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
+                                    if (exited_saved_car_entry.Any())
                                     {
-                                        exited_saved_car_lock.First().Value.InRelatedVehicle = false;
+                                        exited_saved_car_entry.First().Value.InRelatedVehicle = false;
                                     }
                                     // In this mode the truck and trailer updates are both skipped
                                     // during a switch. The single-character mode calls them
@@ -1858,8 +1858,8 @@ namespace GTA5_VEHICLES_PERSISTENCE
                             {
                                 if (LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID != 0)
                                 {
-                                    var exited_saved_car_lock = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
-                                    exited_saved_car_lock.First().Value.InRelatedVehicle = false;
+                                    var exited_saved_car_entry = from k in LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.VirtualVehiclesPerZoneAndID where k.Key == LAST_AVATAR_WHOS_SAVED_VEHICLE_WAS_USED.LastUsedSaveVehicleID select k;
+                                    exited_saved_car_entry.First().Value.InRelatedVehicle = false;
                                 }
                                 if (!Function.Call<bool>(Hash.IS_PLAYER_SWITCH_IN_PROGRESS))
                                 {

@@ -14,8 +14,7 @@ namespace GTA5_VEHICLES_PERSISTENCE
 {
     public partial class MainScript : Script
     {
-        // This method must be public so the SavedVehiclesModMenu scipt can call it
-        // to handle setting and unsetting InRelatedVehicle flag if a saved vehicle
+        // This method handles setting and unsetting InRelatedVehicle flag if a saved vehicle
         // exists.
         public void ManageTrailerlessVehicleEntry(GameAvatar VehicleOwner)
         {
