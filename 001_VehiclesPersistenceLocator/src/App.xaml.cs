@@ -57,16 +57,16 @@ namespace VehiclesPersistenceLocator
             // missing key, which falls through to the manual-path branch.
             if (ConfigurationManager.AppSettings["GTA5_HOME"] == ""){
                 // Attempt to retrieve the Gta5 base folder path by retrieving the path of the running Gta5 process
-                string vehs_dir = GetGta5BaseFolder();
+                string gta5_base_dir = GetGta5BaseFolder();
 
                 // Check if Gta5 bse folder is not null
-                if (vehs_dir != null)
+                if (gta5_base_dir != null)
                 {
                     // Check if the path to Vehicles persistence is valid
-                    if (File.Exists(string.Format("{0}\\GTA5.exe", vehs_dir)))
+                    if (File.Exists(string.Format("{0}\\GTA5.exe", gta5_base_dir)))
                     {
                         // Seems okay !
-                        _gta5_base_folder_path = vehs_dir;
+                        _gta5_base_folder_path = gta5_base_dir;
 
                         // Next, save the _gta5_base_folder_path to the configuration file
                         Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -108,12 +108,12 @@ namespace VehiclesPersistenceLocator
             // The gta5 base folder path has been manually set up...
             else
             {
-                string vehs_dir = ConfigurationManager.AppSettings["GTA5_HOME"];
+                string gta5_base_dir = ConfigurationManager.AppSettings["GTA5_HOME"];
 
                 // The folder is accepted only if GTA5.exe sits directly inside it, the same test
                 // used after process detection.
-                if (File.Exists(string.Format("{0}\\GTA5.exe", vehs_dir)))
-                    _gta5_base_folder_path = vehs_dir;
+                if (File.Exists(string.Format("{0}\\GTA5.exe", gta5_base_dir)))
+                    _gta5_base_folder_path = gta5_base_dir;
 
                 else
                 {
