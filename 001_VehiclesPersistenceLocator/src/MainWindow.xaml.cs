@@ -539,7 +539,7 @@ namespace VehiclesPersistenceLocator
             p_anything_found = false;
 
             // Used to collect the matches when there are several.
-            System.Collections.Generic.List<GtaVirtualVehicle> carsFound = null;
+            System.Collections.Generic.List<GtaVirtualVehicle> matchesFound = null;
 
             // Get handles to the "ObservableCollection" behind each "ListBox".
             System.Collections.ObjectModel.ObservableCollection<GtaVirtualVehicle> carsVariants =
@@ -580,7 +580,7 @@ namespace VehiclesPersistenceLocator
             {
                 // The list is recreated for each group, so matches from one group never leak into
                 // the reordering of another.
-                carsFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
+                matchesFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
 
                 // Found matches but only one...
                 if (carsFoundQ.Count() == 1)
@@ -612,24 +612,24 @@ namespace VehiclesPersistenceLocator
                         if (carsFoundQ.Contains(item))
                         {
                             p_data_view.CarsLbx.SelectedItems.Add(item); // Select it
-                            carsFound.Add(item);
+                            matchesFound.Add(item);
                         }
                     }
 
                     // Now... Put'em together.
-                    for (int i = 0; i < carsFound.Count; i++)
+                    for (int i = 0; i < matchesFound.Count; i++)
                     {
                         // Each match is moved to position i in the order it was collected. Earlier
                         // matches are already at positions below i, so a later move never
                         // displaces them. For example, matches at 3 and 7 become 0 and 1, and the
                         // rest keep their relative order. The moves happen after the foreach so
                         // that Items is not changed while it is being enumerated.
-                        carsVariants.Move(carsVariants.IndexOf(carsFound[i]), i);
+                        carsVariants.Move(carsVariants.IndexOf(matchesFound[i]), i);
                     }
 
                     // Scroll into view.
                     p_data_view.CarsLbx.ScrollIntoView(p_data_view.CarsLbx.Items[0]); // Scroll first item into view.
-                    carsFound = null;
+                    matchesFound = null;
                 }
                                                                             
                 // The flag is set once any group has a match, even if every other group is empty.
@@ -640,7 +640,7 @@ namespace VehiclesPersistenceLocator
             // Behind Helis ListBox.
             if (helisFoundQ.Any()) // Any match was found ???
             {
-                carsFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
+                matchesFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
 
                 // Found matches but only one...
                 if (helisFoundQ.Count() == 1)
@@ -665,21 +665,21 @@ namespace VehiclesPersistenceLocator
                         if (helisFoundQ.Contains(item))
                         {
                             p_data_view.HelisLbx.SelectedItems.Add(item); // Select it
-                            carsFound.Add(item);
+                            matchesFound.Add(item);
                         }
                     }
 
                     // Now... Put'em together.
-                    for (int i = 0; i < carsFound.Count; i++)
+                    for (int i = 0; i < matchesFound.Count; i++)
                     {
                         // The same gathering step as for Cars, moving the matched helis to the top
                         // in their existing order.
-                        helisVariants.Move(helisVariants.IndexOf(carsFound[i]), i);
+                        helisVariants.Move(helisVariants.IndexOf(matchesFound[i]), i);
                     }
 
                     // Scroll into view.
                     p_data_view.HelisLbx.ScrollIntoView(p_data_view.HelisLbx.Items[0]); // Scroll first item into view.
-                    carsFound = null;
+                    matchesFound = null;
                 }
 
                 p_anything_found = true;
@@ -689,7 +689,7 @@ namespace VehiclesPersistenceLocator
             // Behind Planes ListBox.
             if (planesFoundQ.Any()) // Any match was found ???
             {
-                carsFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
+                matchesFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
 
                 // Found matches but only one...
                 if (planesFoundQ.Count() == 1)
@@ -714,21 +714,21 @@ namespace VehiclesPersistenceLocator
                         if (planesFoundQ.Contains(item))
                         {
                             p_data_view.PlanesLbx.SelectedItems.Add(item); // Select it
-                            carsFound.Add(item);
+                            matchesFound.Add(item);
                         }
                     }
 
                     // Now... Put'em together.
-                    for (int i = 0; i < carsFound.Count; i++)
+                    for (int i = 0; i < matchesFound.Count; i++)
                     {
                         // The same gathering step, moving the matched planes to the top in their
                         // existing order.
-                        planesVariants.Move(planesVariants.IndexOf(carsFound[i]), i);
+                        planesVariants.Move(planesVariants.IndexOf(matchesFound[i]), i);
                     }
 
                     // Scroll into view.
                     p_data_view.PlanesLbx.ScrollIntoView(p_data_view.PlanesLbx.Items[0]); // Scroll first item into view.
-                    carsFound = null;
+                    matchesFound = null;
                 }
 
                 p_anything_found = true;
@@ -738,7 +738,7 @@ namespace VehiclesPersistenceLocator
             // Behind Boats ListBox.
             if (boasFoundQ.Any()) // Any match was found ???
             {
-                carsFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
+                matchesFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
 
                 // Found matches but only one...
                 if (boasFoundQ.Count() == 1)
@@ -763,21 +763,21 @@ namespace VehiclesPersistenceLocator
                         if (boasFoundQ.Contains(item))
                         {
                             p_data_view.BoatsLbx.SelectedItems.Add(item); // Select it
-                            carsFound.Add(item);
+                            matchesFound.Add(item);
                         }
                     }
 
                     // Now... Put'em together.
-                    for (int i = 0; i < carsFound.Count; i++)
+                    for (int i = 0; i < matchesFound.Count; i++)
                     {
                         // The same gathering step, moving the matched boats to the top in their
                         // existing order.
-                        boatsVariants.Move(boatsVariants.IndexOf(carsFound[i]), i);
+                        boatsVariants.Move(boatsVariants.IndexOf(matchesFound[i]), i);
                     }
 
                     // Scroll into view.
                     p_data_view.BoatsLbx.ScrollIntoView(p_data_view.BoatsLbx.Items[0]); // Scroll first item into view.
-                    carsFound = null;
+                    matchesFound = null;
                 }
 
                 p_anything_found = true;
@@ -787,7 +787,7 @@ namespace VehiclesPersistenceLocator
             // Behind Trailers ListBox.
             if (trailersFoundQ.Any()) // Any match was found ???
             {
-                carsFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
+                matchesFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
 
                 // Found matches but only one...
                 if (trailersFoundQ.Count() == 1)
@@ -812,21 +812,21 @@ namespace VehiclesPersistenceLocator
                         if (trailersFoundQ.Contains(item))
                         {
                             p_data_view.TrailersLbx.SelectedItems.Add(item); // Select it
-                            carsFound.Add(item);
+                            matchesFound.Add(item);
                         }
                     }
 
                     // Now... Put'em together.
-                    for (int i = 0; i < carsFound.Count; i++)
+                    for (int i = 0; i < matchesFound.Count; i++)
                     {
                         // The same gathering step, moving the matched trailers to the top in their
                         // existing order.
-                        trailersVariants.Move(trailersVariants.IndexOf(carsFound[i]), i);
+                        trailersVariants.Move(trailersVariants.IndexOf(matchesFound[i]), i);
                     }
 
                     // Scroll into view.
                     p_data_view.TrailersLbx.ScrollIntoView(p_data_view.TrailersLbx.Items[0]); // Scroll first item into view.
-                    carsFound = null;
+                    matchesFound = null;
                 }
 
                 p_anything_found = true;
