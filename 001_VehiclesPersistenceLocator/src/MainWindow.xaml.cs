@@ -568,7 +568,7 @@ namespace VehiclesPersistenceLocator
             var planesFoundQ = planesVariants.Where(g =>
                 g.Name.StartsWith(p_search_text, System.StringComparison.CurrentCultureIgnoreCase));
 
-            var boasFoundQ = boatsVariants.Where(g =>
+            var boatsFoundQ = boatsVariants.Where(g =>
                 g.Name.StartsWith(p_search_text, System.StringComparison.CurrentCultureIgnoreCase));
 
             var trailersFoundQ = trailersVariants.Where(g =>
@@ -736,16 +736,16 @@ namespace VehiclesPersistenceLocator
 
 
             // Behind Boats ListBox.
-            if (boasFoundQ.Any()) // Any match was found ???
+            if (boatsFoundQ.Any()) // Any match was found ???
             {
                 matchesFound = new System.Collections.Generic.List<GtaVirtualVehicle>();
 
                 // Found matches but only one...
-                if (boasFoundQ.Count() == 1)
+                if (boatsFoundQ.Count() == 1)
                 {
                     foreach (GtaVirtualVehicle item in p_data_view.BoatsLbx.Items)
                     {
-                        if (boasFoundQ.Contains(item))
+                        if (boatsFoundQ.Contains(item))
                         {
                             p_data_view.BoatsLbx.SelectedItem = item;  // Select it
                             p_data_view.BoatsLbx.ScrollIntoView(item); // Scroll it into view.
@@ -760,7 +760,7 @@ namespace VehiclesPersistenceLocator
                     // For each "id" find the item that satisfy.
                     foreach (GtaVirtualVehicle item in p_data_view.BoatsLbx.Items)
                     {
-                        if (boasFoundQ.Contains(item))
+                        if (boatsFoundQ.Contains(item))
                         {
                             p_data_view.BoatsLbx.SelectedItems.Add(item); // Select it
                             matchesFound.Add(item);
