@@ -21,7 +21,7 @@ namespace VehiclesPersistenceLocator
             InitializeComponent();
 
             // Event Subscriptions:
-            ViewBtnFr.Click += ViewBtn_Click;
+            ViewBtnFr.Click += ViewBtnFr_Click;
             ViewBtnMic.Click += ViewBtnMic_Click;
             ViewBtnTr.Click += ViewBtnTr_Click;
             ViewBtnOth.Click += ViewBtnOth_Click;
@@ -448,7 +448,7 @@ namespace VehiclesPersistenceLocator
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ViewBtn_Click(object sender, RoutedEventArgs e)
+        private void ViewBtnFr_Click(object sender, RoutedEventArgs e)
         {
             // Get handles to the styles to be used.
             Style ListBoxStyle1 = FindResource("ListBoxStyle1") as Style;
