@@ -400,11 +400,11 @@ namespace VehiclesPersistenceLocator
              * ------------------------------------- Franklin section -------------------------------------
              */
 
-            int tempCount1;
+            int franklinsCount;
             // The characters are filled one after another. Each call blocks on file parsing before
             // the next progress message is reported.
-            ConfigureWorkingCollections(window.FranklinView, _locatorHeart.FranklinsVehicles, "franklin", out tempCount1);
-            _locatorHeart.FranklinsVehiclesCount = tempCount1;
+            ConfigureWorkingCollections(window.FranklinView, _locatorHeart.FranklinsVehicles, "franklin", out franklinsCount);
+            _locatorHeart.FranklinsVehiclesCount = franklinsCount;
 
 
             this._splashWorker.ReportProgress(0, "Initializing Michael's Collections...");
@@ -413,9 +413,9 @@ namespace VehiclesPersistenceLocator
              * ------------------------------------- Michael section -------------------------------------
              */
 
-            int tempCount2;
-            ConfigureWorkingCollections(window.MichaelView, _locatorHeart.MichaelsVehicles, "michael", out tempCount2);
-            _locatorHeart.MichaelsVehiclesCount = tempCount2;
+            int michaelsCount;
+            ConfigureWorkingCollections(window.MichaelView, _locatorHeart.MichaelsVehicles, "michael", out michaelsCount);
+            _locatorHeart.MichaelsVehiclesCount = michaelsCount;
 
 
             this._splashWorker.ReportProgress(0, "Initializing Trevor's Collections...");
@@ -423,9 +423,9 @@ namespace VehiclesPersistenceLocator
             /*
              *  ------------------------------------- Trevor section -------------------------------------
              */
-            int tempCount3;
-            ConfigureWorkingCollections(window.TrevorView, _locatorHeart.TrevorsVehicles, "trevor", out tempCount3);
-            _locatorHeart.TrevorsVehiclesCount = tempCount3;
+            int trevorsCount;
+            ConfigureWorkingCollections(window.TrevorView, _locatorHeart.TrevorsVehicles, "trevor", out trevorsCount);
+            _locatorHeart.TrevorsVehiclesCount = trevorsCount;
 
 
             this._splashWorker.ReportProgress(0, "Initializing the remaining Collections...");
@@ -433,9 +433,9 @@ namespace VehiclesPersistenceLocator
             /*
              * ------------------------------------- Others section -------------------------------------
              */
-            int tempCount4;
-            ConfigureWorkingCollections(window.OthersView, _locatorHeart.OthersVehicles, "others", out tempCount4);
-            _locatorHeart.OthersVehiclesCount = tempCount4;
+            int othersCount;
+            ConfigureWorkingCollections(window.OthersView, _locatorHeart.OthersVehicles, "others", out othersCount);
+            _locatorHeart.OthersVehiclesCount = othersCount;
 
 
             this._splashWorker.ReportProgress(0, "Verifying Xml Files...");
