@@ -447,46 +447,46 @@ namespace VehiclesPersistenceLocator
               // one is created with an empty Renamings root, so later loads find a root element.
               if(!File.Exists(Path.Combine(Environment.CurrentDirectory, "FranklinsRenamings.xml")))
             {
-                XmlDocument doc1 = new XmlDocument();
-                doc1.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc1.Save(Path.Combine(Environment.CurrentDirectory, "FranklinsRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "FranklinsRenamings.xml"));
             }
 
             if (!File.Exists(Path.Combine(Environment.CurrentDirectory, "MichaelsRenamings.xml")))
             {
-                XmlDocument doc2 = new XmlDocument();
-                doc2.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc2.Save(Path.Combine(Environment.CurrentDirectory, "MichaelsRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "MichaelsRenamings.xml"));
             }
 
             if (!File.Exists(Path.Combine(Environment.CurrentDirectory, "TrevorsRenamings.xml")))
             {
-                XmlDocument doc3 = new XmlDocument();
-                doc3.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc3.Save(Path.Combine(Environment.CurrentDirectory, "TrevorsRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "TrevorsRenamings.xml"));
             }
 
             if (!File.Exists(Path.Combine(Environment.CurrentDirectory, "OthersRenamings.xml")))
             {
-                XmlDocument doc4 = new XmlDocument();
-                doc4.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc4.Save(Path.Combine(Environment.CurrentDirectory, "OthersRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "OthersRenamings.xml"));
             }
         }
 
