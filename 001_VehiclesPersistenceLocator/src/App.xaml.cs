@@ -389,7 +389,6 @@ namespace VehiclesPersistenceLocator
                 }
             }
 
-            DirectoryInfo saved_veh_dir_info = new DirectoryInfo(this._saved_vehicles_folder_path);
 
 
 
@@ -1161,7 +1160,6 @@ namespace VehiclesPersistenceLocator
             // determine which char is it for...
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
-            string xmlPath = e.FullPath;
             string xmlFileName = e.Name;
 
             // The ID is taken from the deleted file's name, as the text before the first '-'. For
