@@ -969,10 +969,8 @@ namespace VehiclesPersistenceLocator
         /// </summary>
         private Dictionary<string, ObservableCollection<GtaVirtualVehicle>> RetrieveWorkingCollection(string p_char_name)
         {
-            var p_char_name_lower = p_char_name.ToLower();
-
             Dictionary<string, ObservableCollection<GtaVirtualVehicle>> _char_vehicles = null;
-            switch (p_char_name_lower)
+            switch (p_char_name.ToLower())
             {
                 case "franklin":
                     _char_vehicles = _locatorHeart.FranklinsVehicles;
