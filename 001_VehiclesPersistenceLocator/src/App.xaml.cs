@@ -1270,7 +1270,7 @@ namespace VehiclesPersistenceLocator
         {
             // The menu lives inside the ListBoxItem template in App.xaml, so its TemplatedParent
             // is the item that was right-clicked.
-            ListBoxItem _targetLbx = (sender as MenuItem).TemplatedParent as ListBoxItem;
+            ListBoxItem _targetItem = (sender as MenuItem).TemplatedParent as ListBoxItem;
 
             RenameWindow MyRenamingWindow = new RenameWindow();
             MyRenamingWindow.Owner = this.MainWindow;
@@ -1280,7 +1280,7 @@ namespace VehiclesPersistenceLocator
             // nothing.
             if (MyRenamingWindow.ShowDialog() == false)
             {
-                GtaVirtualVehicle selected = (GtaVirtualVehicle)_targetLbx.Content;
+                GtaVirtualVehicle selected = (GtaVirtualVehicle)_targetItem.Content;
 
                 // Empty input and an unchanged name are ignored, so nothing is written to disk in
                 // those cases.
