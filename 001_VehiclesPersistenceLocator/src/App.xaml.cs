@@ -368,12 +368,12 @@ namespace VehiclesPersistenceLocator
             DirectoryInfo thumbs_dir_info = new DirectoryInfo(this._saved_captures_folder_path);
             // Every file in the game's Thumbnails folder is copied. Overwrite is true, so the copy
             // refreshes thumbnails that already exist from an earlier run.
-            foreach (FileInfo thumbs in thumbs_dir_info.GetFiles())
+            foreach (FileInfo thumb in thumbs_dir_info.GetFiles())
             {
                 try
                 {
                     // copy a file into target directory for the first time...
-                    File.Copy(thumbs.FullName, this._temp_thumbs_directory_path + string.Format("\\{0}", thumbs.Name),
+                    File.Copy(thumb.FullName, this._temp_thumbs_directory_path + string.Format("\\{0}", thumb.Name),
                         true);
                 }
                 catch (Exception)
