@@ -57,16 +57,16 @@ namespace VehiclesPersistenceLocator
             // missing key, which falls through to the manual-path branch.
             if (ConfigurationManager.AppSettings["GTA5_HOME"] == ""){
                 // Attempt to retrieve the Gta5 base folder path by retrieving the path of the running Gta5 process
-                string vehs_dir = GetGta5BaseFolder();
+                string gta5_base_dir = GetGta5BaseFolder();
 
                 // Check if Gta5 bse folder is not null
-                if (vehs_dir != null)
+                if (gta5_base_dir != null)
                 {
                     // Check if the path to Vehicles persistence is valid
-                    if (File.Exists(string.Format("{0}\\GTA5.exe", vehs_dir)))
+                    if (File.Exists(string.Format("{0}\\GTA5.exe", gta5_base_dir)))
                     {
                         // Seems okay !
-                        _gta5_base_folder_path = vehs_dir;
+                        _gta5_base_folder_path = gta5_base_dir;
 
                         // Next, save the _gta5_base_folder_path to the configuration file
                         Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -108,12 +108,12 @@ namespace VehiclesPersistenceLocator
             // The gta5 base folder path has been manually set up...
             else
             {
-                string vehs_dir = ConfigurationManager.AppSettings["GTA5_HOME"];
+                string gta5_base_dir = ConfigurationManager.AppSettings["GTA5_HOME"];
 
                 // The folder is accepted only if GTA5.exe sits directly inside it, the same test
                 // used after process detection.
-                if (File.Exists(string.Format("{0}\\GTA5.exe", vehs_dir)))
-                    _gta5_base_folder_path = vehs_dir;
+                if (File.Exists(string.Format("{0}\\GTA5.exe", gta5_base_dir)))
+                    _gta5_base_folder_path = gta5_base_dir;
 
                 else
                 {
@@ -368,12 +368,12 @@ namespace VehiclesPersistenceLocator
             DirectoryInfo thumbs_dir_info = new DirectoryInfo(this._saved_captures_folder_path);
             // Every file in the game's Thumbnails folder is copied. Overwrite is true, so the copy
             // refreshes thumbnails that already exist from an earlier run.
-            foreach (FileInfo thumbs in thumbs_dir_info.GetFiles())
+            foreach (FileInfo thumb in thumbs_dir_info.GetFiles())
             {
                 try
                 {
                     // copy a file into target directory for the first time...
-                    File.Copy(thumbs.FullName, this._temp_thumbs_directory_path + string.Format("\\{0}", thumbs.Name),
+                    File.Copy(thumb.FullName, this._temp_thumbs_directory_path + string.Format("\\{0}", thumb.Name),
                         true);
                 }
                 catch (Exception)
@@ -389,7 +389,6 @@ namespace VehiclesPersistenceLocator
                 }
             }
 
-            DirectoryInfo saved_veh_dir_info = new DirectoryInfo(this._saved_vehicles_folder_path);
 
 
 
@@ -400,11 +399,11 @@ namespace VehiclesPersistenceLocator
              * ------------------------------------- Franklin section -------------------------------------
              */
 
-            int tempCount1;
+            int franklinsCount;
             // The characters are filled one after another. Each call blocks on file parsing before
             // the next progress message is reported.
-            ConfigureWorkingCollections(window.FranklinView, _locatorHeart.FranklinsVehicles, "franklin", out tempCount1);
-            _locatorHeart.FranklinsVehiclesCount = tempCount1;
+            ConfigureWorkingCollections(window.FranklinView, _locatorHeart.FranklinsVehicles, "franklin", out franklinsCount);
+            _locatorHeart.FranklinsVehiclesCount = franklinsCount;
 
 
             this._splashWorker.ReportProgress(0, "Initializing Michael's Collections...");
@@ -413,9 +412,9 @@ namespace VehiclesPersistenceLocator
              * ------------------------------------- Michael section -------------------------------------
              */
 
-            int tempCount2;
-            ConfigureWorkingCollections(window.MichaelView, _locatorHeart.MichaelsVehicles, "michael", out tempCount2);
-            _locatorHeart.MichaelsVehiclesCount = tempCount2;
+            int michaelsCount;
+            ConfigureWorkingCollections(window.MichaelView, _locatorHeart.MichaelsVehicles, "michael", out michaelsCount);
+            _locatorHeart.MichaelsVehiclesCount = michaelsCount;
 
 
             this._splashWorker.ReportProgress(0, "Initializing Trevor's Collections...");
@@ -423,9 +422,9 @@ namespace VehiclesPersistenceLocator
             /*
              *  ------------------------------------- Trevor section -------------------------------------
              */
-            int tempCount3;
-            ConfigureWorkingCollections(window.TrevorView, _locatorHeart.TrevorsVehicles, "trevor", out tempCount3);
-            _locatorHeart.TrevorsVehiclesCount = tempCount3;
+            int trevorsCount;
+            ConfigureWorkingCollections(window.TrevorView, _locatorHeart.TrevorsVehicles, "trevor", out trevorsCount);
+            _locatorHeart.TrevorsVehiclesCount = trevorsCount;
 
 
             this._splashWorker.ReportProgress(0, "Initializing the remaining Collections...");
@@ -433,9 +432,9 @@ namespace VehiclesPersistenceLocator
             /*
              * ------------------------------------- Others section -------------------------------------
              */
-            int tempCount4;
-            ConfigureWorkingCollections(window.OthersView, _locatorHeart.OthersVehicles, "others", out tempCount4);
-            _locatorHeart.OthersVehiclesCount = tempCount4;
+            int othersCount;
+            ConfigureWorkingCollections(window.OthersView, _locatorHeart.OthersVehicles, "others", out othersCount);
+            _locatorHeart.OthersVehiclesCount = othersCount;
 
 
             this._splashWorker.ReportProgress(0, "Verifying Xml Files...");
@@ -447,46 +446,46 @@ namespace VehiclesPersistenceLocator
               // one is created with an empty Renamings root, so later loads find a root element.
               if(!File.Exists(Path.Combine(Environment.CurrentDirectory, "FranklinsRenamings.xml")))
             {
-                XmlDocument doc1 = new XmlDocument();
-                doc1.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc1.Save(Path.Combine(Environment.CurrentDirectory, "FranklinsRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "FranklinsRenamings.xml"));
             }
 
             if (!File.Exists(Path.Combine(Environment.CurrentDirectory, "MichaelsRenamings.xml")))
             {
-                XmlDocument doc2 = new XmlDocument();
-                doc2.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc2.Save(Path.Combine(Environment.CurrentDirectory, "MichaelsRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "MichaelsRenamings.xml"));
             }
 
             if (!File.Exists(Path.Combine(Environment.CurrentDirectory, "TrevorsRenamings.xml")))
             {
-                XmlDocument doc3 = new XmlDocument();
-                doc3.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc3.Save(Path.Combine(Environment.CurrentDirectory, "TrevorsRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "TrevorsRenamings.xml"));
             }
 
             if (!File.Exists(Path.Combine(Environment.CurrentDirectory, "OthersRenamings.xml")))
             {
-                XmlDocument doc4 = new XmlDocument();
-                doc4.LoadXml(
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(
                     "<?xml version='1.0' encoding='UTF-8'?>" +
                     "<Renamings xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'>" +
                     "</Renamings>"
                 );
-                doc4.Save(Path.Combine(Environment.CurrentDirectory, "OthersRenamings.xml"));
+                doc.Save(Path.Combine(Environment.CurrentDirectory, "OthersRenamings.xml"));
             }
         }
 
@@ -970,10 +969,8 @@ namespace VehiclesPersistenceLocator
         /// </summary>
         private Dictionary<string, ObservableCollection<GtaVirtualVehicle>> RetrieveWorkingCollection(string p_char_name)
         {
-            var p_char_name_lower = p_char_name.ToLower();
-
             Dictionary<string, ObservableCollection<GtaVirtualVehicle>> _char_vehicles = null;
-            switch (p_char_name_lower)
+            switch (p_char_name.ToLower())
             {
                 case "franklin":
                     _char_vehicles = _locatorHeart.FranklinsVehicles;
@@ -1161,7 +1158,6 @@ namespace VehiclesPersistenceLocator
             // determine which char is it for...
             string _char_name = GetCharNameFromFullPath(e.FullPath);
 
-            string xmlPath = e.FullPath;
             string xmlFileName = e.Name;
 
             // The ID is taken from the deleted file's name, as the text before the first '-'. For
@@ -1274,7 +1270,7 @@ namespace VehiclesPersistenceLocator
         {
             // The menu lives inside the ListBoxItem template in App.xaml, so its TemplatedParent
             // is the item that was right-clicked.
-            ListBoxItem _targetLbx = (sender as MenuItem).TemplatedParent as ListBoxItem;
+            ListBoxItem _targetItem = (sender as MenuItem).TemplatedParent as ListBoxItem;
 
             RenameWindow MyRenamingWindow = new RenameWindow();
             MyRenamingWindow.Owner = this.MainWindow;
@@ -1284,7 +1280,7 @@ namespace VehiclesPersistenceLocator
             // nothing.
             if (MyRenamingWindow.ShowDialog() == false)
             {
-                GtaVirtualVehicle selected = (GtaVirtualVehicle)_targetLbx.Content;
+                GtaVirtualVehicle selected = (GtaVirtualVehicle)_targetItem.Content;
 
                 // Empty input and an unchanged name are ignored, so nothing is written to disk in
                 // those cases.
