@@ -6,8 +6,8 @@ using GTA.Math;
 namespace GTA5_VEHICLES_PERSISTENCE
 {
     /// <summary>
-    /// This record is written with binary serialization. Every field that is not marked
-    /// NonSerialized must itself be serializable.
+    /// This record is written to its XML file with XmlSerializer, which stores the public
+    /// properties; the internal ones and the NonSerialized fields are not stored.
     /// </summary>
     [Serializable]
     public class GtaVirtualVehicle
